@@ -1,0 +1,83 @@
+/*
+ * Owns a native four-float record and exposes the first float, a setter that writes 1 into all
+ * four, and a Normalize that passes the pointer to Module1.a as both arguments. FreeNative passes
+ * the block to g once, then nulls the pointer.
+ */
+using System;
+using System.Runtime.InteropServices;
+using Microsoft.VisualC;
+
+public sealed class ColorVector : IDisposable
+{
+	private unsafe NativeVector4* native;
+
+	private unsafe void FreeNative()
+	{
+		if (!(native == null))
+		{
+			Module1.g((void*)native);
+			native = null;
+		}
+	}
+
+	private void Destroy()
+	{
+		FreeNative();
+	}
+
+	public unsafe float X
+	{
+		get
+		{
+			return *(float*)native;
+		}
+		set
+		{
+			*(float*)native = value;
+		}
+	}
+
+	/// <summary>
+	/// Writes 1 at byte offsets 12, 8, 4 and 0, last float first.
+	/// </summary>
+	public unsafe void SetIdentity()
+	{
+		float* ptr = (float*)((nint)native + 12);
+		*ptr = 1f;
+		float* ptr2 = (float*)((nint)native + 8);
+		*ptr2 = 1f;
+		float* ptr3 = (float*)((nint)native + 4);
+		*ptr3 = 1f;
+		*(float*)native = 1f;
+	}
+
+	public unsafe void Normalize()
+	{
+		Module1.a(native, native);
+	}
+
+	public unsafe NativeVector4* Pointer
+	{
+		get
+		{
+			NativeVector4* result = native;
+			return result;
+		}
+	}
+
+	protected void DisposeCore([MarshalAs(UnmanagedType.U1)] bool disposing)
+	{
+		if (disposing)
+		{
+			Destroy();
+			return;
+		}
+		FreeNative();
+	}
+
+	public void Dispose()
+	{
+		DisposeCore(disposing: true);
+		GC.SuppressFinalize(this);
+	}
+}

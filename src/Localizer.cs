@@ -1,0 +1,35 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Security.Cryptography;
+using System.Windows;
+using System.Windows.Markup;
+
+internal class Localizer {
+	static ResourceDictionary dictionary;
+	static Localizer() {
+		WifiCam.Language language = WifiCam.InterfaceLanguage.Current;
+		Stream stream = null;
+		stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(NativeMethods.GetDictionaryName(language));
+		Localizer.dictionary = XamlReader.Load(stream) as ResourceDictionary;
+		Assertions.Trace("Lang = " + (language));
+		Assertions.Trace("Dict = " + NativeMethods.GetDictionaryName(language));
+	}
+	public static string Translate(string key) {
+		string result = "";
+		try
+		{
+			if (Localizer.dictionary != null)
+			{
+				result = (Localizer.dictionary[key] as string);
+			}
+		}
+		catch (Exception ex)
+		{
+			Exception exp = ex;
+			Assertions.Trace(exp.ToString());
+		}
+		return result;
+	}
+}

@@ -1,0 +1,55 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Windows;
+
+public partial class NativeDevice : IDisposable {
+	unsafe NativeSession* session;
+
+	uint flags;
+
+	uint status;
+	void Close() {
+		this.Dispose();
+		return;
+	}
+	public unsafe void SetValue(int id, long value) {
+		NativeMethods.SessionSetValue(this.session, id, value);
+		return;
+	}
+	public unsafe void Flush() {
+		NativeMethods.SessionFlush(this.session);
+		return;
+	}
+	public unsafe int ReadPrimaryValue() {
+		int result = NativeMethods.SessionReadPrimary(this.session);
+		return result;
+	}
+	public unsafe int ReadSecondaryValue() {
+		int result = NativeMethods.SessionReadSecondary(this.session);
+		return result;
+	}
+	public unsafe int ReadTertiaryValue() {
+		int result = NativeMethods.SessionReadTertiary(this.session);
+		return result;
+	}
+	public unsafe int ReadQuaternaryValue() {
+		int result = NativeMethods.SessionReadQuaternary(this.session);
+		return result;
+	}
+	protected virtual void Dispose3([MarshalAs(UnmanagedType.U1)] bool disposing) {
+		if (disposing)
+		{
+			this.Destroy();
+		}
+		else
+		{
+			this.Close();
+		}
+		return;
+	}
+	public void Dispose() {
+		this.Dispose3(true);
+		GC.SuppressFinalize(this);
+		return;
+	}
+}

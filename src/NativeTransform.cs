@@ -1,0 +1,104 @@
+/*
+ * Owns a native three-float record. SetIdentity writes 1 into all three floats, and Invert, Scale
+ * and the two Read methods pass the pointer to Module1 helpers. FreeNative passes the block to g
+ * once and nulls the pointer, so later disposal does nothing further.
+ */
+using System;
+using System.Runtime.InteropServices;
+using Microsoft.VisualC;
+
+public sealed class NativeTransform : IDisposable
+{
+	private unsafe NativeVector3* native;
+
+	private unsafe void FreeNative()
+	{
+		if (!(native == null))
+		{
+			Module1.g((void*)native);
+			native = null;
+		}
+	}
+
+	private void Destroy()
+	{
+		FreeNative();
+	}
+
+	public unsafe float X
+	{
+		get
+		{
+			return *(float*)native;
+		}
+		set
+		{
+			*(float*)native = value;
+		}
+	}
+
+	public unsafe void SetIdentity()
+	{
+		float* ptr = (float*)((nint)native + 8);
+		*ptr = 1f;
+		*(float*)((nint)native + 4) = 1f;
+		*(float*)native = 1f;
+	}
+
+	public unsafe void Invert()
+	{
+		Module1.ane(native, native);
+	}
+
+	public unsafe NativeVector3* Pointer
+	{
+		get
+		{
+			NativeVector3* result = native;
+			return result;
+		}
+	}
+
+	/// <summary>
+	/// Passes native as both the first and the second argument, with factor last.
+	/// </summary>
+	public unsafe void Scale(float factor)
+	{
+		Module1.a(native, native, factor);
+	}
+
+	/// <summary>
+	/// The two Read methods return what Module1.a and Module1.b give for the record.
+	/// </summary>
+	public unsafe float ReadFirst()
+	{
+		float result = Module1.a(native);
+		return result;
+	}
+
+	public unsafe float ReadSecond()
+	{
+		float result = Module1.b(native);
+		return result;
+	}
+
+	/// <summary>
+	/// disposing only decides whether FreeNative is reached through Destroy; the outcome is the
+	/// same.
+	/// </summary>
+	protected void DisposeCore([MarshalAs(UnmanagedType.U1)] bool disposing)
+	{
+		if (disposing)
+		{
+			Destroy();
+			return;
+		}
+		FreeNative();
+	}
+
+	public void Dispose()
+	{
+		DisposeCore(disposing: true);
+		GC.SuppressFinalize(this);
+	}
+}

@@ -1,0 +1,55 @@
+using System;
+using System.Runtime.ConstrainedExecution;
+
+public class TimeConverter {
+	public const long NanosPerMinute = 60000000000L;
+
+	public const long NanosPerSecond = 1000000000L;
+
+	public const long NanosPerMillisecond = 1000000L;
+
+	public const long NanosPerMicrosecond = 1000L;
+
+	public const long NanosPerNanosecond = 1L;
+
+	public const long NanosPerDay = 86400000000000L;
+
+	public const long NanosPerHour = 3600000000000L;
+
+	static object syncRoot = new object();
+	static TimeConverter() {
+		NativeMethods.SetTimerResolution(1u);
+		return;
+	}
+	public static long Nanoseconds {
+		get {
+			long result = 0;
+			using (LockScope scope = new LockScope(TimeConverter.syncRoot))
+			{
+				result = (long)NativeMethods.GetTimeMilliseconds() * TimeConverter.NanosPerMillisecond;
+			}
+			return result;
+		}
+	}
+	public static long NanosToTicks(long nanos) {
+		long result = nanos / 100L;
+		return result;
+	}
+	public static long TicksToNanos(long ticks) {
+		long result = ticks * 100L;
+		return result;
+	}
+	public static long UnixSeconds {
+		get {
+			long result = 0;
+			DateTime now = DateTime.Now;
+			now = now.ToUniversalTime();
+			result = (now.Ticks - 621355968000000000L) / 10000000L;
+			return result;
+		}
+	}
+	public static long UnixSecondsToTicks(long seconds) {
+		long result = seconds * 10000000L + 621355968000000000L;
+		return result;
+	}
+}

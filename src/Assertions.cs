@@ -26,14 +26,24 @@ public class Assertions
 		timerCount = 0;
 		lastElapsed = 0.0;
 		syncRoot = new object();
+		buffer = new StringBuilder();
 	}
 
 	public static void LogMessage(string message)
 	{
+		lock (syncRoot)
+		{
+			buffer.AppendLine(message);
+		}
 	}
 
 	public static void FlushLog()
 	{
+		lock (syncRoot)
+		{
+			System.Diagnostics.Trace.Write(buffer.ToString());
+			buffer.Clear();
+		}
 	}
 
 	public static void LogLine(string message)
@@ -43,6 +53,12 @@ public class Assertions
 
 	public static void WriteOutput(string message)
 	{
+		System.Diagnostics.Trace.WriteLine(message);
+	}
+
+	public static void Trace(string message)
+	{
+		LogLine(message);
 	}
 
 	public static void BeginTimer()
@@ -97,6 +113,17 @@ public class Assertions
 		if (!condition)
 		{
 			throw new ApplicationException("Assert failed!");
+		}
+	}
+
+	/// <summary>
+	/// Writes a line when condition is false and lets the caller go on.
+	/// </summary>
+	public static void Check([MarshalAs(UnmanagedType.U1)] bool condition)
+	{
+		if (!condition)
+		{
+			WriteOutput("Check failed!");
 		}
 	}
 

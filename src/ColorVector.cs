@@ -11,6 +11,15 @@ public sealed class ColorVector : IDisposable
 {
 	private unsafe NativeVector4* native;
 
+	public unsafe ColorVector(float x, float y, float z, float w)
+	{
+		native = (NativeVector4*)Marshal.AllocHGlobal(sizeof(NativeVector4));
+		native->X = x;
+		native->Y = y;
+		native->Z = z;
+		native->W = w;
+	}
+
 	private unsafe void FreeNative()
 	{
 		if (!(native == null))

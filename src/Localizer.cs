@@ -11,10 +11,10 @@ internal class Localizer {
 	static Localizer() {
 		WifiCam.Language language = WifiCam.InterfaceLanguage.Current;
 		Stream stream = null;
-		stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(NativeMethods.GetDictionaryName(language));
+		stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(Module1.GetMessageDictionaryFile(language));
 		Localizer.dictionary = XamlReader.Load(stream) as ResourceDictionary;
 		Assertions.Trace("Lang = " + (language));
-		Assertions.Trace("Dict = " + NativeMethods.GetDictionaryName(language));
+		Assertions.Trace("Dict = " + Module1.GetMessageDictionaryFile(language));
 	}
 	public static string Translate(string key) {
 		string result = "";

@@ -12,6 +12,21 @@ public sealed partial class Matrix4 : IValueProvider, IDisposable
 {
 	private unsafe NativeMatrix* native;
 
+	public unsafe Matrix4()
+	{
+		native = (NativeMatrix*)Marshal.AllocHGlobal(sizeof(NativeMatrix));
+		*(System.Numerics.Matrix4x4*)native = System.Numerics.Matrix4x4.Identity;
+	}
+
+	/// <summary>
+	/// Copies the given matrix into a block of its own.
+	/// </summary>
+	public unsafe Matrix4(Matrix* source)
+	{
+		native = (NativeMatrix*)Marshal.AllocHGlobal(sizeof(NativeMatrix));
+		*(Matrix*)native = *source;
+	}
+
 	private unsafe void FreeNative()
 	{
 		if (!(IntPtr.Zero == (nint)native))
@@ -48,6 +63,11 @@ public sealed partial class Matrix4 : IValueProvider, IDisposable
 	{
 		// Passes the matrix as both operands.
 		Module1.a((Matrix*)native, (Matrix*)native);
+	}
+
+	public unsafe void Transpose()
+	{
+		*(System.Numerics.Matrix4x4*)native = System.Numerics.Matrix4x4.Transpose(*(System.Numerics.Matrix4x4*)native);
 	}
 
 	public unsafe void InvertSelf()

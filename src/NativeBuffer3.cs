@@ -11,6 +11,15 @@ public sealed partial class NativeBuffer3 : IValueProvider, IDisposable
 {
 	private unsafe BufferDesc* native;
 
+	/// <summary>
+	/// Copies the given record into a block of its own.
+	/// </summary>
+	public unsafe NativeBuffer3(BufferDesc* source)
+	{
+		native = (BufferDesc*)Marshal.AllocHGlobal(sizeof(BufferDesc));
+		*native = *source;
+	}
+
 	private unsafe void FreeNative()
 	{
 		if (!(native == null))

@@ -8,16 +8,33 @@ public partial class NativeDevice : IDisposable {
 	uint flags;
 
 	uint status;
+	public unsafe NativeDevice(int capacity, int samplesPerSecond) {
+		this.session = (NativeSession*)Marshal.AllocHGlobal(sizeof(NativeSession));
+		*this.session = new NativeSession();
+		this.session->Buffer = NativeMethods.AllocateLow(capacity * 4);
+		this.session->Capacity = capacity;
+		this.session->Rate = samplesPerSecond;
+		return;
+	}
+	unsafe void Destroy() {
+		if (this.session != null)
+		{
+			NativeMethods.FreeLow(this.session->Buffer, this.session->Capacity * 4);
+			Marshal.FreeHGlobal((IntPtr)this.session);
+			this.session = null;
+		}
+		return;
+	}
 	void Close() {
 		this.Dispose();
 		return;
 	}
 	public unsafe void SetValue(int id, long value) {
-		NativeMethods.SessionSetValue(this.session, id, value);
+		Module1.PushSamples(this.session, id, value);
 		return;
 	}
 	public unsafe void Flush() {
-		NativeMethods.SessionFlush(this.session);
+		Module1.ResetCounters(this.session);
 		return;
 	}
 	public unsafe int ReadPrimaryValue() {

@@ -11,6 +11,14 @@ public sealed class NativeTransform : IDisposable
 {
 	private unsafe NativeVector3* native;
 
+	public unsafe NativeTransform(float x, float y, float z)
+	{
+		native = (NativeVector3*)Marshal.AllocHGlobal(sizeof(NativeVector3));
+		native->X = x;
+		native->Y = y;
+		native->Z = z;
+	}
+
 	private unsafe void FreeNative()
 	{
 		if (!(native == null))

@@ -50,8 +50,8 @@ public partial class VideoEngine {
 		bool result = VideoEngine.ready;
 		return result;
 	}
-	public static ToggleState GetState() {
-		ToggleState result = (!(VideoEngine.IsReady()) ? ToggleState.Off : ToggleState.On);
+	public static ToggleState2 GetState() {
+		ToggleState2 result = (!(VideoEngine.IsReady()) ? ToggleState2.Off : ToggleState2.On);
 		return result;
 	}
 	public static uint GetFlags() {

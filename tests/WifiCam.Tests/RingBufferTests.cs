@@ -1,0 +1,109 @@
+using System;
+using System.Reflection;
+using Xunit;
+
+public unsafe class RingBufferTests
+{
+	private static NativeSession* SessionOf(NativeDevice device)
+	{
+		object field = typeof(NativeDevice).GetField("session", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(device);
+		return (NativeSession*)Pointer.Unbox(field);
+	}
+
+	private static int[] Counters(NativeDevice device)
+	{
+		return new[] { device.ReadPrimaryValue(), device.ReadSecondaryValue(), device.ReadTertiaryValue(), device.ReadQuaternaryValue() };
+	}
+
+	private static int[] Pop(NativeSession* session, int count)
+	{
+		int[] samples = new int[count];
+		fixed (int* destination = samples)
+		{
+			Module1.WriteBufferedData(session, destination, count);
+		}
+		return samples;
+	}
+
+	[Fact]
+	public void NativeDeviceCountsPushesAndTimestamps()
+	{
+		NativeDevice device = new NativeDevice(1000, 48000);
+		NativeSession* session = SessionOf(device);
+		device.SetValue(480, 1000000);
+		Assert.Equal(new[] { 0, 480, 480, 480 }, Counters(device));
+		Assert.Equal(1100000L, Module1.GetTimestamp(session));
+		Assert.Equal(1000000L, Module1.GetPlaybackLatency(session));
+		Assert.Equal(new int[480], Pop(session, 480));
+		Assert.Equal(new[] { 480, 480, 0, 480 }, Counters(device));
+		device.Flush();
+		Assert.Equal(new[] { 0, 0, 0, 0 }, Counters(device));
+		device.Dispose();
+		Assert.True(SessionOf(device) == null);
+	}
+
+	[Fact]
+	public void PushBeyondFreeRoomDropsTheOldest()
+	{
+		using (NativeDevice device = new NativeDevice(1000, 48000))
+		{
+			device.SetValue(900, 0);
+			device.SetValue(250, 0);
+			Assert.Equal(new[] { 150, 150, 1000, 1150 }, Counters(device));
+		}
+	}
+
+	[Fact]
+	public void SamplesComeBackInOrderAcrossTheBufferEnd()
+	{
+		using (NativeDevice device = new NativeDevice(4, 48000))
+		{
+			NativeSession* session = SessionOf(device);
+			int[] samples = { 1, 2, 3, 4, 5, 6 };
+			fixed (int* input = samples)
+			{
+				Module1.PushIntSamples(session, input, 3, 4, 0);
+				Assert.Equal(new[] { 1, 2 }, Pop(session, 2));
+				Module1.PushIntSamples(session, input + 3, 3, 4, 0);
+			}
+			Assert.Equal(new[] { 2, 2, 4, 6 }, Counters(device));
+			Assert.Equal(new[] { 3, 4, 5, 6 }, Pop(session, 4));
+		}
+	}
+
+	[Fact]
+	public void EachSampleWidthFillsTheHighBitsOfItsSlot()
+	{
+		using (NativeDevice device = new NativeDevice(16, 48000))
+		{
+			NativeSession* session = SessionOf(device);
+			byte[] bytes = { 0x80, 0xFF, 0x00, 0x56, 0x34, 0x12 };
+			short[] shorts = { 0x1234, 0x3412 };
+			int[] ints = { 0x12345678, 0x78563412 };
+			fixed (byte* b = bytes)
+			fixed (short* s = shorts)
+			fixed (int* i = ints)
+			{
+				Module1.PushByteSamples(session, b, 3, 1, 0);
+				Module1.PushByteSamples(session, b + 3, 1, 3, 0);
+				Module1.PushShortSamples(session, s, 1, 2, 0);
+				Module1.PushIntSamples(session, i, 1, 4, 0);
+				session->BigEndian = 1;
+				Module1.PushShortSamples(session, s + 1, 1, 2, 0);
+				Module1.PushIntSamples(session, i + 1, 1, 4, 0);
+			}
+			Assert.Equal(new[] { 0, 0x7F000000, int.MinValue, 0x12345600, 0x12340000, 0x12345678, 0x12340000, 0x12345678 }, Pop(session, 8));
+		}
+	}
+
+	[Fact]
+	public void PopBeyondTheStoredCountThrows()
+	{
+		using (NativeDevice device = new NativeDevice(8, 48000))
+		{
+			device.SetValue(2, 0);
+			Assert.Throws<ApplicationException>(() => Pop(SessionOf(device), 3));
+			Assert.Equal(2, device.ReadTertiaryValue());
+		}
+	}
+}

@@ -8,7 +8,7 @@ using System.Runtime.InteropServices;
 internal static partial class NativeMethods
 {
 	private const int ProtectReadWrite = 3;
-	private const int MapPrivateAnonymous = 0x22;
+	private const int MapPrivateAnonymous32Bit = 0x62;
 	private const long LowAddressHint = 0x10000000;
 
 	[DllImport("libc", EntryPoint = "mmap", SetLastError = true)]
@@ -22,7 +22,7 @@ internal static partial class NativeMethods
 	/// </summary>
 	public static int AllocateLow(int size)
 	{
-		IntPtr block = Map(new IntPtr(LowAddressHint), (UIntPtr)(uint)size, ProtectReadWrite, MapPrivateAnonymous, -1, IntPtr.Zero);
+		IntPtr block = Map(new IntPtr(LowAddressHint), (UIntPtr)(uint)size, ProtectReadWrite, MapPrivateAnonymous32Bit, -1, IntPtr.Zero);
 		if (block == new IntPtr(-1))
 		{
 			throw new OutOfMemoryException("mmap failed: " + Marshal.GetLastWin32Error());

@@ -273,8 +273,10 @@ public class SoundOutProvider
 {
 	private static SoundOutBase instance;
 
-	public static SoundOutBase GetInstance()
+	public static unsafe SoundOutBase GetInstance()
 	{
+		if (instance == null)
+			instance = new SoundOutput(VideoEngine.GetHandlePointer());
 		return instance;
 	}
 }

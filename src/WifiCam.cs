@@ -49,6 +49,14 @@ public class NativeFrameReader
 	private static unsafe NativeFrameInfo* frameInfo;
 	private static unsafe NativeRenderer* renderer;
 
+	public static unsafe void Initialize(NativeRenderer* device)
+	{
+		renderer = device;
+		frameInfo = (NativeFrameInfo*)System.Runtime.InteropServices.Marshal.AllocHGlobal(Direct3D9.CapsSize);
+		int hr = Direct3D9.GetDeviceCaps(device, frameInfo);
+		if (hr < 0) ErrorThrower.ThrowOnFailure(hr, "GetDeviceCaps failed");
+	}
+
 	public static unsafe void Release()
 	{
 		if (frameInfo != null)

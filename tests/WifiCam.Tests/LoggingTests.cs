@@ -39,7 +39,7 @@ public sealed class LoggingTests : IDisposable
 		Match second = Regex.Match(lines[2], @"^ (\d+\.\d{3})ms \((\d+\.\d{3})ms\)  : second$");
 		Assert.True(first.Success && second.Success, capture.Text.ToString());
 		Assert.True(double.Parse(first.Groups[2].Value) >= 5.0);
-		Assert.Equal(double.Parse(first.Groups[2].Value) + double.Parse(second.Groups[1].Value), double.Parse(second.Groups[2].Value), 2);
+		Assert.InRange(double.Parse(first.Groups[2].Value) + double.Parse(second.Groups[1].Value) - double.Parse(second.Groups[2].Value), -0.0015, 0.0015);
 	}
 
 	[Fact]

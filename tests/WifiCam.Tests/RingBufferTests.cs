@@ -1,13 +1,11 @@
 using System;
-using System.Reflection;
 using Xunit;
 
 public unsafe class RingBufferTests
 {
 	private static NativeSession* SessionOf(NativeDevice device)
 	{
-		object field = typeof(NativeDevice).GetField("session", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(device);
-		return (NativeSession*)Pointer.Unbox(field);
+		return (NativeSession*)NativeFields.Read(device, "session");
 	}
 
 	private static int[] Counters(NativeDevice device)

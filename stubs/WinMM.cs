@@ -6,11 +6,9 @@ using System;
 
 internal static partial class NativeMethods
 {
-	private static uint timerResolution;
-
+	// The clock below already counts whole milliseconds, so there is no resolution to set.
 	public static void SetTimerResolution(uint milliseconds)
 	{
-		timerResolution = milliseconds;
 	}
 
 	public static uint GetTimeMilliseconds()

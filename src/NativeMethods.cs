@@ -8,7 +8,7 @@ using System.Runtime.InteropServices;
 internal static partial class NativeMethods
 {
 	private const int ProtectReadWrite = 3;
-	private const int MapPrivateAnonymous32Bit = 0x62;
+	private const int MapPrivateAnonymous = 0x22;
 	private const long LowAddressHint = 0x10000000;
 
 	[DllImport("libc", EntryPoint = "mmap", SetLastError = true)]
@@ -19,20 +19,25 @@ internal static partial class NativeMethods
 
 	/// <summary>
 	/// Maps size zeroed bytes at a low address and returns that address as the session stores it.
+	/// Where the hinted range is taken, the kernel maps elsewhere: unmap, move the hint past it, retry.
 	/// </summary>
 	public static int AllocateLow(int size)
 	{
-		IntPtr block = Map(new IntPtr(LowAddressHint), (UIntPtr)(uint)size, ProtectReadWrite, MapPrivateAnonymous32Bit, -1, IntPtr.Zero);
-		if (block == new IntPtr(-1))
+		long step = ((long)size + Environment.SystemPageSize - 1) / Environment.SystemPageSize * Environment.SystemPageSize;
+		for (long hint = LowAddressHint; hint + size <= uint.MaxValue; hint += step)
 		{
-			throw new OutOfMemoryException("mmap failed: " + Marshal.GetLastWin32Error());
-		}
-		if ((ulong)block.ToInt64() + (ulong)size > uint.MaxValue)
-		{
+			IntPtr block = Map(new IntPtr(hint), (UIntPtr)(uint)size, ProtectReadWrite, MapPrivateAnonymous, -1, IntPtr.Zero);
+			if (block == new IntPtr(-1))
+			{
+				throw new OutOfMemoryException("mmap failed: " + Marshal.GetLastWin32Error());
+			}
+			if ((ulong)block.ToInt64() + (ulong)size <= uint.MaxValue)
+			{
+				return (int)(uint)block.ToInt64();
+			}
 			Unmap(block, (UIntPtr)(uint)size);
-			throw new OutOfMemoryException("no sample buffer below 4 GiB");
 		}
-		return (int)(uint)block.ToInt64();
+		throw new OutOfMemoryException("no sample buffer below 4 GiB");
 	}
 
 	public static void FreeLow(int address, int size)

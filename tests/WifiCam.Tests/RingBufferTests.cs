@@ -41,6 +41,25 @@ public unsafe class RingBufferTests
 	}
 
 	[Fact]
+	public void SeveralDevicesAliveAtOnceEachKeepTheirOwnSamples()
+	{
+		NativeDevice[] devices = new NativeDevice[10];
+		for (int i = 0; i < devices.Length; i++)
+		{
+			devices[i] = new NativeDevice(48000, 48000);
+			int first = i + 1;
+			Module1.PushIntSamples(SessionOf(devices[i]), &first, 1, 4, 0);
+			devices[i].SetValue(479, 0);
+		}
+		for (int i = 0; i < devices.Length; i++)
+		{
+			Assert.Equal(new[] { 0, 480, 480, 480 }, Counters(devices[i]));
+			Assert.Equal(new[] { i + 1 }, Pop(SessionOf(devices[i]), 1));
+			devices[i].Dispose();
+		}
+	}
+
+	[Fact]
 	public void PushBeyondFreeRoomDropsTheOldest()
 	{
 		using (NativeDevice device = new NativeDevice(1000, 48000))

@@ -47,6 +47,7 @@ class MessageWindow : System.Windows.Window
 		b.IsDefault = true;
 
 		b.Click += Close_OnClick;
+		Closed += (sender, e) => s_dlgAlert = null;
 		panel.Children.Add(b);
 	}
 	/// <summary>

@@ -13,6 +13,7 @@ internal class Localizer {
 		Stream stream = null;
 		stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(Module1.GetMessageDictionaryFile(language));
 		Localizer.dictionary = XamlReader.Load(stream) as ResourceDictionary;
+		stream.Dispose();
 		Assertions.Trace("Lang = " + (language));
 		Assertions.Trace("Dict = " + Module1.GetMessageDictionaryFile(language));
 	}

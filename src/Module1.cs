@@ -387,10 +387,11 @@ internal partial class Module1
 		pushCount = count;
 		if (pushCount > available)
 		{
-			// When room is short, the oldest pushCount - available samples are dropped without
-			// copying; for example, available 100 and count 250 drops 150. If f still reports too
-			// little, the push is cut to what fits and the rest of the input is discarded.
-			WriteBufferedData(session, null, pushCount - available);
+			// When room is short, the oldest pushCount - available samples, at most all that are
+			// stored, are dropped without copying; for example, available 100 and count 250 drops
+			// 150. If f still reports too little, the push is cut to what fits and the rest of the
+			// input is discarded.
+			WriteBufferedData(session, null, Math.Min(pushCount - available, *(int*)((nint)session + 24)));
 			available = f(session);
 			if (pushCount > available)
 			{
@@ -515,7 +516,7 @@ internal partial class Module1
 		pushCount = count;
 		if (pushCount > available)
 		{
-			WriteBufferedData(session, null, pushCount - available);
+			WriteBufferedData(session, null, Math.Min(pushCount - available, *(int*)((nint)session + 24)));
 			available = f(session);
 			if (pushCount > available)
 			{
@@ -577,7 +578,7 @@ internal partial class Module1
 		pushCount = count;
 		if (pushCount > available)
 		{
-			WriteBufferedData(session, null, pushCount - available);
+			WriteBufferedData(session, null, Math.Min(pushCount - available, *(int*)((nint)session + 24)));
 			available = f(session);
 			if (pushCount > available)
 			{
@@ -638,7 +639,7 @@ internal partial class Module1
 		pushCount = count;
 		if (pushCount > available)
 		{
-			WriteBufferedData(session, null, pushCount - available);
+			WriteBufferedData(session, null, Math.Min(pushCount - available, *(int*)((nint)session + 24)));
 			available = f(session);
 			if (pushCount > available)
 			{

@@ -67,6 +67,8 @@ public unsafe class RingBufferTests
 			device.SetValue(900, 0);
 			device.SetValue(250, 0);
 			Assert.Equal(new[] { 150, 150, 1000, 1150 }, Counters(device));
+			device.SetValue(2500, 0);
+			Assert.Equal(new[] { 150, 150, 1000, 2150 }, Counters(device));
 		}
 	}
 

@@ -1,7 +1,7 @@
 /*
  * Owns a native four-float record and exposes the first float, a setter that writes 1 into all
- * four, and a Normalize that passes the pointer to Module1.a as both arguments. FreeNative passes
- * the block to g once, then nulls the pointer.
+ * four, and a Normalize that passes the pointer to Module1.Normalize as both arguments. FreeNative
+ * frees the block once, then nulls the pointer.
  */
 using System;
 using System.Runtime.InteropServices;
@@ -24,7 +24,7 @@ public sealed class ColorVector : IDisposable
 	{
 		if (!(native == null))
 		{
-			Module1.g((void*)native);
+			NativeMethods.Free(native);
 			native = null;
 		}
 	}
@@ -62,7 +62,7 @@ public sealed class ColorVector : IDisposable
 
 	public unsafe void Normalize()
 	{
-		Module1.a(native, native);
+		Module1.Normalize(native, native);
 	}
 
 	public unsafe NativeVector4* Pointer

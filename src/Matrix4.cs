@@ -1,8 +1,8 @@
 /*
  * Owns a native 4x4 float matrix stored as four 16-byte rows of four floats. Rotation,
  * perspective, multiply and invert calls forward the same block to Module1 helpers, while GetRow
- * and ToString read rows directly by offset. Release goes through h rather than g and clears the
- * pointer, so a second Dispose does nothing further.
+ * and ToString read rows directly by offset. Release frees the block and clears the pointer, so a
+ * second Dispose does nothing further.
  */
 using System;
 using System.Runtime.InteropServices;
@@ -31,7 +31,7 @@ public sealed partial class Matrix4 : IValueProvider, IDisposable
 	{
 		if (!(IntPtr.Zero == (nint)native))
 		{
-			Module1.h((void*)native);
+			NativeMethods.Free(native);
 			native = null;
 		}
 	}
@@ -51,18 +51,18 @@ public sealed partial class Matrix4 : IValueProvider, IDisposable
 	{
 		// Converts degrees to radians by multiplying by pi/180 before the call, so 90 becomes
 		// about 1.5708.
-		Module1.b((Matrix*)native, (float)(degrees * 0.01745329238474369), x, y, z);
+		Module1.SetRotation((Matrix*)native, (float)(degrees * 0.01745329238474369), x, y, z);
 	}
 
 	public unsafe void SetPerspective(float left, float right, float bottom, float top, float nearPlane, float farPlane)
 	{
-		Module1.a((Matrix*)native, left, right, top, bottom, nearPlane, farPlane);
+		Module1.SetPerspectiveOffCenter((Matrix*)native, left, right, top, bottom, nearPlane, farPlane);
 	}
 
 	public unsafe void MultiplySelf()
 	{
 		// Passes the matrix as both operands.
-		Module1.a((Matrix*)native, (Matrix*)native);
+		Module1.Multiply((Matrix*)native, (Matrix*)native);
 	}
 
 	public unsafe void Transpose()
@@ -72,7 +72,7 @@ public sealed partial class Matrix4 : IValueProvider, IDisposable
 
 	public unsafe void InvertSelf()
 	{
-		Module1.a((Matrix*)native);
+		Module1.Invert((Matrix*)native);
 	}
 
 	/// <summary>

@@ -9,44 +9,34 @@ using System.Runtime.InteropServices;
 
 internal partial class Module1
 {
-	internal static unsafe void g(void* block)
-	{
-		Marshal.FreeHGlobal((IntPtr)block);
-	}
-
-	internal static unsafe void h(void* block)
-	{
-		Marshal.FreeHGlobal((IntPtr)block);
-	}
-
 	#region Vectors and matrices
 
-	internal static unsafe void a(NativeVector4* result, NativeVector4* vector)
+	internal static unsafe void Normalize(NativeVector4* result, NativeVector4* vector)
 	{
 		*(Vector4*)result = Vector4.Normalize(*(Vector4*)vector);
 	}
 
-	internal static unsafe void a(BufferDesc* result, BufferDesc* vector)
+	internal static unsafe void Normalize(BufferDesc* result, BufferDesc* vector)
 	{
 		*(Vector2*)result = Vector2.Normalize(*(Vector2*)vector);
 	}
 
-	internal static unsafe void ane(NativeVector3* result, NativeVector3* vector)
+	internal static unsafe void Negate(NativeVector3* result, NativeVector3* vector)
 	{
 		*(Vector3*)result = -*(Vector3*)vector;
 	}
 
-	internal static unsafe void a(NativeVector3* result, NativeVector3* vector, float factor)
+	internal static unsafe void Scale(NativeVector3* result, NativeVector3* vector, float factor)
 	{
 		*(Vector3*)result = *(Vector3*)vector * factor;
 	}
 
-	internal static unsafe float a(NativeVector3* vector)
+	internal static unsafe float Length(NativeVector3* vector)
 	{
 		return ((Vector3*)vector)->Length();
 	}
 
-	internal static unsafe float b(NativeVector3* vector)
+	internal static unsafe float LengthSquared(NativeVector3* vector)
 	{
 		return ((Vector3*)vector)->LengthSquared();
 	}
@@ -54,7 +44,7 @@ internal partial class Module1
 	/// <summary>
 	/// Rotation by radians about the axis (x, y, z), for row vectors.
 	/// </summary>
-	internal static unsafe void b(Matrix* matrix, float radians, float x, float y, float z)
+	internal static unsafe void SetRotation(Matrix* matrix, float radians, float x, float y, float z)
 	{
 		*(Matrix4x4*)matrix = Matrix4x4.CreateFromAxisAngle(Vector3.Normalize(new Vector3(x, y, z)), radians);
 	}
@@ -63,7 +53,7 @@ internal partial class Module1
 	/// Left-handed off-centre perspective projection, parameters in the order left, right, bottom,
 	/// top, near plane, far plane.
 	/// </summary>
-	internal static unsafe void a(Matrix* matrix, float left, float right, float bottom, float top, float nearPlane, float farPlane)
+	internal static unsafe void SetPerspectiveOffCenter(Matrix* matrix, float left, float right, float bottom, float top, float nearPlane, float farPlane)
 	{
 		*(Matrix4x4*)matrix = new Matrix4x4(
 			2 * nearPlane / (right - left), 0, 0, 0,
@@ -72,12 +62,12 @@ internal partial class Module1
 			0, 0, nearPlane * farPlane / (nearPlane - farPlane), 0);
 	}
 
-	internal static unsafe void a(Matrix* first, Matrix* second)
+	internal static unsafe void Multiply(Matrix* first, Matrix* second)
 	{
 		*(Matrix4x4*)first = *(Matrix4x4*)first * *(Matrix4x4*)second;
 	}
 
-	internal static unsafe void a(Matrix* matrix)
+	internal static unsafe void Invert(Matrix* matrix)
 	{
 		Matrix4x4.Invert(*(Matrix4x4*)matrix, out *(Matrix4x4*)matrix);
 	}
@@ -89,7 +79,7 @@ internal partial class Module1
 	/// <summary>
 	/// Free room in samples: capacity less the stored count.
 	/// </summary>
-	internal static unsafe int f(NativeSession* session)
+	internal static unsafe int GetFreeRoom(NativeSession* session)
 	{
 		return session->Capacity - session->Count;
 	}
@@ -99,7 +89,7 @@ internal partial class Module1
 		return (int*)(uint)address;
 	}
 
-	internal static unsafe void a(int address, int value, uint byteCount)
+	internal static unsafe void FillBytes(int address, int value, uint byteCount)
 	{
 		byte* bytes = (byte*)Slots(address);
 		for (uint i = 0; i < byteCount; i++)
@@ -111,7 +101,7 @@ internal partial class Module1
 	/// <summary>
 	/// Copies count bytes from the buffer address into destination, which holds destinationSize.
 	/// </summary>
-	internal static unsafe void a(void* destination, uint destinationSize, int address, uint count)
+	internal static unsafe void CopyFromSlots(void* destination, uint destinationSize, int address, uint count)
 	{
 		if (count > destinationSize)
 		{
@@ -123,7 +113,7 @@ internal partial class Module1
 	/// <summary>
 	/// 24-bit little-endian samples into the high three bytes of each slot.
 	/// </summary>
-	internal static unsafe void a(int address, byte* samples, int count)
+	internal static unsafe void Write24BitSamples(int address, byte* samples, int count)
 	{
 		int* slot = Slots(address);
 		for (int i = 0; i < count; i++, samples += 3)
@@ -132,7 +122,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe void c(int address, void* samples, int count, bool bigEndian)
+	internal static unsafe void Write16BitSamples(int address, void* samples, int count, bool bigEndian)
 	{
 		int* slot = Slots(address);
 		ushort* source = (ushort*)samples;
@@ -146,7 +136,7 @@ internal partial class Module1
 	/// <summary>
 	/// Unsigned 8-bit samples, centred on zero, into the high byte of each slot.
 	/// </summary>
-	internal static unsafe void b(int address, void* samples, int count, bool bigEndian)
+	internal static unsafe void Write8BitSamples(int address, void* samples, int count, bool bigEndian)
 	{
 		int* slot = Slots(address);
 		byte* source = (byte*)samples;
@@ -156,7 +146,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe void a(int address, void* samples, int count, bool bigEndian)
+	internal static unsafe void Write32BitSamples(int address, void* samples, int count, bool bigEndian)
 	{
 		int* slot = Slots(address);
 		uint* source = (uint*)samples;
@@ -171,60 +161,60 @@ internal partial class Module1
 
 	#region Owned members, items and iterators
 
-	internal static unsafe void a(k6* member)
+	internal static unsafe void ReleaseOwned(k6* member)
 	{
-		g(member->Owned);
+		NativeMethods.Free(member->Owned);
 		member->Owned = null;
 	}
 
-	internal static unsafe void a(v7* member)
+	internal static unsafe void ReleaseOwned(v7* member)
 	{
-		g(member->Owned);
+		NativeMethods.Free(member->Owned);
 		member->Owned = null;
 	}
 
-	internal static unsafe void a(tt* member)
+	internal static unsafe void ReleaseOwned(tt* member)
 	{
-		g(member->Owned);
+		NativeMethods.Free(member->Owned);
 		member->Owned = null;
 	}
 
-	internal static unsafe void a(float* destination, uint count, float* value)
+	internal static unsafe void CopyFloats(float* destination, uint count, float* value)
 	{
 		CopyFloats(destination, count, value, default(i7));
 	}
 
-	internal static unsafe void a(wg* item)
+	internal static unsafe void ReleaseOwned(wg* item)
 	{
-		g(item->Owned);
+		NativeMethods.Free(item->Owned);
 		item->Owned = null;
 	}
 
-	internal static unsafe void* ant(adp* holder)
+	internal static unsafe void* GetItem(adp* holder)
 	{
 		return holder->Item;
 	}
 
-	internal static unsafe void d(adp* holder)
+	internal static unsafe void FreeHolder(adp* holder)
 	{
-		g(holder);
+		NativeMethods.Free(holder);
 	}
 
 	/// <summary>
 	/// Advances the iterator by offset 2-byte characters.
 	/// </summary>
-	internal static unsafe void a(eq* iterator, int offset)
+	internal static unsafe void Advance(eq* iterator, int offset)
 	{
 		iterator->Position += offset * 2;
 	}
 
-	internal static unsafe void a(li* list, wg* item, adp* parent)
+	internal static unsafe void Link(li* list, wg* item, adp* parent)
 	{
 		parent->Item = item;
 		list->Last = parent;
 	}
 
-	internal static unsafe void a(void* item, void* parent)
+	internal static unsafe void SetParent(void* item, void* parent)
 	{
 		((wg*)item)->Parent = parent;
 	}

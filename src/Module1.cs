@@ -1,9 +1,9 @@
 /*
  * Implements a sample ring buffer over a native session record, along with small native-memory
  * helpers, vertex initializers and a language-to-file lookup. Every push method follows one path.
- * It asks f for free room and drops the oldest samples through WriteBufferedData if room is short.
- * It then splits the write at the buffer end, writes both pieces, and advances the back index,
- * stored count, running total and end timestamp. PopFrontData copies from the front without moving
+ * It asks GetFreeRoom for free room and drops the oldest samples through WriteBufferedData if room
+ * is short. It then splits the write at the buffer end, writes both pieces, and advances the back
+ * index, stored count, running total and end timestamp. PopFrontData copies from the front without moving
  * it, while WriteBufferedData moves the front and copies only when given a destination. Session
  * fields are read by byte offset: 8 buffer base, 12 capacity in samples, 16 front index, 20 back
  * index, 24 stored count, 28 running total, 32 rate, 40 end timestamp, 48 a flag byte.
@@ -20,8 +20,8 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// Releases the member at byte offset 12 first, then passes the block itself to g only when bit
-	/// 0 of flags is set. Other flag bits are ignored, and the same pointer is returned either way.
+	/// Releases the member at byte offset 12 first, then frees the block itself only when bit 0 of
+	/// flags is set. Other flag bits are ignored, and the same pointer is returned either way.
 	/// FinalizeT1 and FinalizeTl follow the same order.
 	/// </summary>
 	internal static unsafe void* FinalizeQk(qk.a* buffer, uint flags)
@@ -29,7 +29,7 @@ internal partial class Module1
 		ReleaseQkBuffer(buffer);
 		if ((flags & 1U) != 0U)
 		{
-			g((void*)buffer);
+			NativeMethods.Free(buffer);
 		}
 		void* result = buffer;
 		return result;
@@ -40,7 +40,7 @@ internal partial class Module1
 		ReleaseT1Buffer(buffer);
 		if ((flags & 1U) != 0U)
 		{
-			g((void*)buffer);
+			NativeMethods.Free(buffer);
 		}
 		void* result = buffer;
 		return result;
@@ -51,29 +51,29 @@ internal partial class Module1
 		ReleaseTlBuffer(buffer);
 		if ((flags & 1U) != 0U)
 		{
-			g((void*)buffer);
+			NativeMethods.Free(buffer);
 		}
 		void* result = buffer;
 		return result;
 	}
 
 	/// <summary>
-	/// Hands the member 12 bytes into the block to a; the three Release methods differ only in the
-	/// pointer type used for that member.
+	/// Hands the member 12 bytes into the block to ReleaseOwned; the three Release methods differ only
+	/// in the pointer type used for that member.
 	/// </summary>
 	internal static unsafe void ReleaseQkBuffer(qk.a* buffer)
 	{
-		a((k6*)((nint)buffer + 12));
+		ReleaseOwned((k6*)((nint)buffer + 12));
 	}
 
 	internal static unsafe void ReleaseT1Buffer(t1.a* buffer)
 	{
-		a((v7*)((nint)buffer + 12));
+		ReleaseOwned((v7*)((nint)buffer + 12));
 	}
 
 	internal static unsafe void ReleaseTlBuffer(tl.a* buffer)
 	{
-		a((tt*)((nint)buffer + 12));
+		ReleaseOwned((tt*)((nint)buffer + 12));
 	}
 
 	internal static unsafe char* ReadDefaultText(PixelRef* pixel)
@@ -105,29 +105,29 @@ internal partial class Module1
 
 	internal static unsafe void CopyFloatsWithConfig(float* destination, uint count, float* value, NativeRecordB* config, em tag, i7 category)
 	{
-		a(destination, count, value);
+		CopyFloats(destination, count, value);
 	}
 
 	internal static unsafe void* FinalizeWg(wg* item, uint flags)
 	{
-		a(item);
+		ReleaseOwned(item);
 		if ((flags & 1U) != 0U)
 		{
-			g((void*)item);
+			NativeMethods.Free(item);
 		}
 		void* result = item;
 		return result;
 	}
 
 	/// <summary>
-	/// Gets the item for the handle through ant. When it is not null, the item is finalized with
-	/// flag 1, so its own block is also passed to g; a null item is left alone.
+	/// Gets the item for the handle through GetItem. When it is not null, the item is finalized with
+	/// flag 1, so its own block is also freed; a null item is left alone.
 	/// </summary>
 	internal static unsafe void ReleaseOpHandle(op* handle)
 	{
 		wg* item;
 		void* released;
-		item = (wg*)ant((adp*)handle);
+		item = (wg*)GetItem((adp*)handle);
 		if (item != null)
 		{
 			released = FinalizeWg(item, 1U);
@@ -140,12 +140,12 @@ internal partial class Module1
 
 	internal static unsafe void DisposeOp(op* handle)
 	{
-		d((adp*)handle);
+		FreeHolder((adp*)handle);
 	}
 
 	internal static unsafe PixelRef* AdvancePointer(PixelRef* pixel, int offset)
 	{
-		a((eq*)pixel, offset);
+		Advance((eq*)pixel, offset);
 		PixelRef* result = pixel;
 		return result;
 	}
@@ -158,8 +158,8 @@ internal partial class Module1
 
 	internal static unsafe void PublishAdo(ado* target, wg* item, adp* parent)
 	{
-		a((li*)target, item, parent);
-		a((void*)item, (void*)parent);
+		Link((li*)target, item, parent);
+		SetParent((void*)item, (void*)parent);
 	}
 
 	/// <summary>
@@ -374,25 +374,25 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// Appends count samples at the back by passing a zero fill value and a byte length to a
-	/// instead of copying caller data. Afterwards the back index advances modulo capacity. The
-	/// stored count and running total grow by pushCount. The end timestamp becomes timestamp plus
+	/// Appends count samples at the back by passing a zero fill value and a byte length to
+	/// FillBytes instead of copying caller data. Afterwards the back index advances modulo capacity.
+	/// The stored count and running total grow by pushCount. The end timestamp becomes timestamp plus
 	/// pushCount * 10,000,000 / rate, so 480 samples at rate 48000 add 100,000. That product is
 	/// computed in long.
 	/// </summary>
 	internal static unsafe void PushSamples(NativeSession* session, int count, long timestamp)
 	{
 		int pushCount;
-		int available = f(session);
+		int available = GetFreeRoom(session);
 		pushCount = count;
 		if (pushCount > available)
 		{
 			// When room is short, the oldest pushCount - available samples, at most all that are
 			// stored, are dropped without copying; for example, available 100 and count 250 drops
-			// 150. If f still reports too little, the push is cut to what fits and the rest of the
+			// 150. If GetFreeRoom still reports too little, the push is cut to what fits and the rest of the
 			// input is discarded.
 			WriteBufferedData(session, null, Math.Min(pushCount - available, *(int*)((nint)session + 24)));
-			available = f(session);
+			available = GetFreeRoom(session);
 			if (pushCount > available)
 			{
 				Assertions.LogLine("couldnot push back data. AudioDeque overflow!");
@@ -419,11 +419,11 @@ internal partial class Module1
 		{
 			// Slots are 4 bytes each, so the back index is scaled by 4 to reach its byte address,
 			// and headCount * 4 is the byte length.
-			a(*(int*)((nint)session + 8) + *(int*)((nint)session + 20) * 4, 0, (uint)(headCount * 4));
+			FillBytes(*(int*)((nint)session + 8) + *(int*)((nint)session + 20) * 4, 0, (uint)(headCount * 4));
 		}
 		if (wrapCount > 0)
 		{
-			a(*(int*)((nint)session + 8), 0, (uint)(wrapCount * 4));
+			FillBytes(*(int*)((nint)session + 8), 0, (uint)(wrapCount * 4));
 		}
 		*(int*)((nint)session + 20) = (*(int*)((nint)session + 20) + pushCount) % *(int*)((nint)session + 12);
 		*(int*)((nint)session + 24) = *(int*)((nint)session + 24) + pushCount;
@@ -476,11 +476,11 @@ internal partial class Module1
 		}
 		if (headCount > 0)
 		{
-			a((void*)destination, (uint)(headCount * 4), *(int*)((nint)session + 8) + *(int*)((nint)session + 16) * 4, (uint)(headCount * 4));
+			CopyFromSlots((void*)destination, (uint)(headCount * 4), *(int*)((nint)session + 8) + *(int*)((nint)session + 16) * 4, (uint)(headCount * 4));
 		}
 		if (wrapCount > 0)
 		{
-			a((void*)((nint)destination + headCount * 4), (uint)(wrapCount * 4), *(int*)((nint)session + 8), (uint)(wrapCount * 4));
+			CopyFromSlots((void*)((nint)destination + headCount * 4), (uint)(wrapCount * 4), *(int*)((nint)session + 8), (uint)(wrapCount * 4));
 		}
 	}
 
@@ -503,21 +503,21 @@ internal partial class Module1
 
 	/// <summary>
 	/// Appends count caller samples with the same overflow handling, split and bookkeeping as
-	/// PushSamples. sampleSize 3 sends the input to a as bytes and starts the wrap piece headCount
-	/// * 3 bytes in. Any other size treats the input as 2-byte values passed to c with the
-	/// offset-48 flag, starting the wrap piece headCount * 2 bytes in.
+	/// PushSamples. sampleSize 3 sends the input to Write24BitSamples as bytes and starts the wrap
+	/// piece headCount * 3 bytes in. Any other size treats the input as 2-byte values passed to
+	/// Write16BitSamples with the offset-48 flag, starting the wrap piece headCount * 2 bytes in.
 	/// </summary>
 	internal static unsafe void PushShortSamples(NativeSession* session, short* samples, int count, int sampleSize, long timestamp)
 	{
 		// Assert(true) always passes.
 		Assertions.Assert(true);
 		int pushCount;
-		int available = f(session);
+		int available = GetFreeRoom(session);
 		pushCount = count;
 		if (pushCount > available)
 		{
 			WriteBufferedData(session, null, Math.Min(pushCount - available, *(int*)((nint)session + 24)));
-			available = f(session);
+			available = GetFreeRoom(session);
 			if (pushCount > available)
 			{
 				Assertions.WriteOutput("couldnot push back data. AudioDeque overflow!");
@@ -541,22 +541,22 @@ internal partial class Module1
 		{
 			if (sampleSize == 3)
 			{
-				a(*(int*)((nint)session + 8) + *(int*)((nint)session + 20) * 4, (byte*)samples, headCount);
+				Write24BitSamples(*(int*)((nint)session + 8) + *(int*)((nint)session + 20) * 4, (byte*)samples, headCount);
 			}
 			else
 			{
-				c(*(int*)((nint)session + 8) + *(int*)((nint)session + 20) * 4, (void*)samples, headCount, *(byte*)((nint)session + 48) != 0);
+				Write16BitSamples(*(int*)((nint)session + 8) + *(int*)((nint)session + 20) * 4, (void*)samples, headCount, *(byte*)((nint)session + 48) != 0);
 			}
 		}
 		if (wrapCount > 0)
 		{
 			if (sampleSize == 3)
 			{
-				a(*(int*)((nint)session + 8), (byte*)((nint)samples + headCount * sampleSize), wrapCount);
+				Write24BitSamples(*(int*)((nint)session + 8), (byte*)((nint)samples + headCount * sampleSize), wrapCount);
 			}
 			else
 			{
-				c(*(int*)((nint)session + 8), (void*)((nint)samples + headCount * 2), wrapCount, *(byte*)((nint)session + 48) != 0);
+				Write16BitSamples(*(int*)((nint)session + 8), (void*)((nint)samples + headCount * 2), wrapCount, *(byte*)((nint)session + 48) != 0);
 			}
 		}
 		*(int*)((nint)session + 20) = (*(int*)((nint)session + 20) + pushCount) % *(int*)((nint)session + 12);
@@ -567,19 +567,19 @@ internal partial class Module1
 
 	/// <summary>
 	/// This is the byte-input variant. sampleSize 3 behaves as in PushShortSamples; otherwise each
-	/// sample is one byte passed to b with the offset-48 flag, so the wrap piece starts headCount
-	/// bytes in.
+	/// sample is one byte passed to Write8BitSamples with the offset-48 flag, so the wrap piece starts
+	/// headCount bytes in.
 	/// </summary>
 	internal static unsafe void PushByteSamples(NativeSession* session, byte* samples, int count, int sampleSize, long timestamp)
 	{
 		Assertions.Assert(true);
 		int pushCount;
-		int available = f(session);
+		int available = GetFreeRoom(session);
 		pushCount = count;
 		if (pushCount > available)
 		{
 			WriteBufferedData(session, null, Math.Min(pushCount - available, *(int*)((nint)session + 24)));
-			available = f(session);
+			available = GetFreeRoom(session);
 			if (pushCount > available)
 			{
 				Assertions.WriteOutput("couldnot push back data. AudioDeque overflow!");
@@ -603,22 +603,22 @@ internal partial class Module1
 		{
 			if (sampleSize == 3)
 			{
-				a(*(int*)((nint)session + 8) + *(int*)((nint)session + 20) * 4, samples, headCount);
+				Write24BitSamples(*(int*)((nint)session + 8) + *(int*)((nint)session + 20) * 4, samples, headCount);
 			}
 			else
 			{
-				b(*(int*)((nint)session + 8) + *(int*)((nint)session + 20) * 4, (void*)samples, headCount, *(byte*)((nint)session + 48) != 0);
+				Write8BitSamples(*(int*)((nint)session + 8) + *(int*)((nint)session + 20) * 4, (void*)samples, headCount, *(byte*)((nint)session + 48) != 0);
 			}
 		}
 		if (wrapCount > 0)
 		{
 			if (sampleSize == 3)
 			{
-				a(*(int*)((nint)session + 8), samples + headCount * sampleSize, wrapCount);
+				Write24BitSamples(*(int*)((nint)session + 8), samples + headCount * sampleSize, wrapCount);
 			}
 			else
 			{
-				b(*(int*)((nint)session + 8), (void*)(samples + headCount), wrapCount, *(byte*)((nint)session + 48) != 0);
+				Write8BitSamples(*(int*)((nint)session + 8), (void*)(samples + headCount), wrapCount, *(byte*)((nint)session + 48) != 0);
 			}
 		}
 		*(int*)((nint)session + 20) = (*(int*)((nint)session + 20) + pushCount) % *(int*)((nint)session + 12);
@@ -628,19 +628,19 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// This is the 32-bit input variant. For sizes other than 3, the samples go to a with the
-	/// offset-48 flag, and the wrap piece starts headCount * 4 bytes in.
+	/// This is the 32-bit input variant. For sizes other than 3, the samples go to Write32BitSamples
+	/// with the offset-48 flag, and the wrap piece starts headCount * 4 bytes in.
 	/// </summary>
 	internal static unsafe void PushIntSamples(NativeSession* session, int* samples, int count, int sampleSize, long timestamp)
 	{
 		Assertions.Assert(true);
 		int pushCount;
-		int available = f(session);
+		int available = GetFreeRoom(session);
 		pushCount = count;
 		if (pushCount > available)
 		{
 			WriteBufferedData(session, null, Math.Min(pushCount - available, *(int*)((nint)session + 24)));
-			available = f(session);
+			available = GetFreeRoom(session);
 			if (pushCount > available)
 			{
 				Assertions.WriteOutput("couldnot push back data. AudioDeque overflow!");
@@ -664,22 +664,22 @@ internal partial class Module1
 		{
 			if (sampleSize == 3)
 			{
-				a(*(int*)((nint)session + 8) + *(int*)((nint)session + 20) * 4, (byte*)samples, headCount);
+				Write24BitSamples(*(int*)((nint)session + 8) + *(int*)((nint)session + 20) * 4, (byte*)samples, headCount);
 			}
 			else
 			{
-				a(*(int*)((nint)session + 8) + *(int*)((nint)session + 20) * 4, (void*)samples, headCount, *(byte*)((nint)session + 48) != 0);
+				Write32BitSamples(*(int*)((nint)session + 8) + *(int*)((nint)session + 20) * 4, (void*)samples, headCount, *(byte*)((nint)session + 48) != 0);
 			}
 		}
 		if (wrapCount > 0)
 		{
 			if (sampleSize == 3)
 			{
-				a(*(int*)((nint)session + 8), (byte*)((nint)samples + headCount * sampleSize), wrapCount);
+				Write24BitSamples(*(int*)((nint)session + 8), (byte*)((nint)samples + headCount * sampleSize), wrapCount);
 			}
 			else
 			{
-				a(*(int*)((nint)session + 8), (void*)((nint)samples + headCount * 4), wrapCount, *(byte*)((nint)session + 48) != 0);
+				Write32BitSamples(*(int*)((nint)session + 8), (void*)((nint)samples + headCount * 4), wrapCount, *(byte*)((nint)session + 48) != 0);
 			}
 		}
 		*(int*)((nint)session + 20) = (*(int*)((nint)session + 20) + pushCount) % *(int*)((nint)session + 12);

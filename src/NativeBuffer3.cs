@@ -1,7 +1,7 @@
 /*
  * Owns a native BufferDesc block and exposes its first float, a setter for defaults and a
- * Normalize that passes the pointer to Module1.a as both arguments. FreeNative passes the block to
- * g once and then nulls the pointer, so later Dispose calls do nothing further.
+ * Normalize that passes the pointer to Module1.Normalize as both arguments. FreeNative frees the
+ * block once and then nulls the pointer, so later Dispose calls do nothing further.
  */
 using System;
 using System.Runtime.InteropServices;
@@ -24,7 +24,7 @@ public sealed partial class NativeBuffer3 : IValueProvider, IDisposable
 	{
 		if (!(native == null))
 		{
-			Module1.g((void*)native);
+			NativeMethods.Free(native);
 			native = null;
 		}
 	}
@@ -67,7 +67,7 @@ public sealed partial class NativeBuffer3 : IValueProvider, IDisposable
 
 	public unsafe void Normalize()
 	{
-		Module1.a(native, native);
+		Module1.Normalize(native, native);
 	}
 
 	public unsafe BufferDesc* Pointer

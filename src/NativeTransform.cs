@@ -1,7 +1,7 @@
 /*
  * Owns a native three-float record. SetIdentity writes 1 into all three floats, and Invert, Scale
- * and the two Read methods pass the pointer to Module1 helpers. FreeNative passes the block to g
- * once and nulls the pointer, so later disposal does nothing further.
+ * and the two Read methods pass the pointer to Module1 helpers. FreeNative frees the block once
+ * and nulls the pointer, so later disposal does nothing further.
  */
 using System;
 using System.Runtime.InteropServices;
@@ -23,7 +23,7 @@ public sealed class NativeTransform : IDisposable
 	{
 		if (!(native == null))
 		{
-			Module1.g((void*)native);
+			NativeMethods.Free(native);
 			native = null;
 		}
 	}
@@ -55,7 +55,7 @@ public sealed class NativeTransform : IDisposable
 
 	public unsafe void Invert()
 	{
-		Module1.ane(native, native);
+		Module1.Negate(native, native);
 	}
 
 	public unsafe NativeVector3* Pointer
@@ -72,21 +72,21 @@ public sealed class NativeTransform : IDisposable
 	/// </summary>
 	public unsafe void Scale(float factor)
 	{
-		Module1.a(native, native, factor);
+		Module1.Scale(native, native, factor);
 	}
 
 	/// <summary>
-	/// The two Read methods return what Module1.a and Module1.b give for the record.
+	/// The two Read methods return what Module1.Length and Module1.LengthSquared give for the record.
 	/// </summary>
 	public unsafe float ReadFirst()
 	{
-		float result = Module1.a(native);
+		float result = Module1.Length(native);
 		return result;
 	}
 
 	public unsafe float ReadSecond()
 	{
-		float result = Module1.b(native);
+		float result = Module1.LengthSquared(native);
 		return result;
 	}
 

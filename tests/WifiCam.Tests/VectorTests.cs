@@ -90,7 +90,7 @@ public unsafe class VectorTests
 		matrix.RotateDegrees(30, 1, 2, 3);
 		Matrix4 inverse = (Matrix4)matrix.GetValue();
 		inverse.InvertSelf();
-		Module1.a(matrix.Pointer, inverse.Pointer);
+		Module1.Multiply(matrix.Pointer, inverse.Pointer);
 		for (int row = 0; row < 4; row++)
 		{
 			float[] expected = new float[4];

@@ -25,9 +25,9 @@ internal static class Program
 		{
 			for (int push = 0; push < 3; push++)
 			{
-				device.SetValue(samples, push * 100000L);
+				device.PushSamples(samples, push * 100000L);
 			}
-			Console.WriteLine($"ring buffer after 3 pushes of {samples}: front {device.ReadPrimaryValue()}, back {device.ReadSecondaryValue()}, stored {device.ReadTertiaryValue()}, total {device.ReadQuaternaryValue()}");
+			Console.WriteLine($"ring buffer after 3 pushes of {samples}: front {device.ReadFront()}, back {device.ReadBack()}, stored {device.ReadStoredCount()}, total {device.ReadTotal()}");
 		}
 
 		Console.WriteLine("settings file loaded: " + CameraViewManagerElements.load());

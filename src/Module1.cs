@@ -1,12 +1,12 @@
 /*
  * Implements a sample ring buffer over a native session record, along with small native-memory
  * helpers, vertex initializers and a language-to-file lookup. Every push method follows one path.
- * It asks GetFreeRoom for free room and drops the oldest samples through WriteBufferedData if room
- * is short. It then splits the write at the buffer end, writes both pieces, and advances the back
- * index, stored count, running total and end timestamp. PopFrontData copies from the front without moving
- * it, while WriteBufferedData moves the front and copies only when given a destination. Session
- * fields are read by byte offset: 8 buffer base, 12 capacity in samples, 16 front index, 20 back
- * index, 24 stored count, 28 running total, 32 rate, 40 end timestamp, 48 a flag byte.
+ * It asks GetFreeRoom for free room and drops the oldest samples through PopSamples if room is
+ * short. It then splits the write at the buffer end, writes both pieces, and advances the back
+ * index, stored count, running total and end timestamp. CopyFrontSamples copies from the front
+ * without moving it, while PopSamples moves the front and copies only when given a destination.
+ * Session fields are read by byte offset: 8 buffer base, 12 capacity in samples, 16 front index,
+ * 20 back index, 24 stored count, 28 running total, 32 rate, 40 end timestamp, 48 a flag byte.
  */
 using System;
 
@@ -391,7 +391,7 @@ internal partial class Module1
 			// stored, are dropped without copying; for example, available 100 and count 250 drops
 			// 150. If GetFreeRoom still reports too little, the push is cut to what fits and the rest of the
 			// input is discarded.
-			WriteBufferedData(session, null, Math.Min(pushCount - available, *(int*)((nint)session + 24)));
+			PopSamples(session, null, Math.Min(pushCount - available, *(int*)((nint)session + 24)));
 			available = GetFreeRoom(session);
 			if (pushCount > available)
 			{
@@ -436,11 +436,11 @@ internal partial class Module1
 	/// null. It then advances the front index modulo capacity and lowers the stored count. count
 	/// must not exceed the stored count.
 	/// </summary>
-	internal static unsafe void WriteBufferedData(NativeSession* session, int* destination, int count)
+	internal static unsafe void PopSamples(NativeSession* session, int* destination, int count)
 	{
 		if (destination != null)
 		{
-			PopFrontData(session, destination, count);
+			CopyFrontSamples(session, destination, count);
 		}
 		*(int*)((nint)session + 16) = (*(int*)((nint)session + 16) + count) % *(int*)((nint)session + 12);
 		*(int*)((nint)session + 24) = *(int*)((nint)session + 24) - count;
@@ -451,7 +451,7 @@ internal partial class Module1
 	/// or changing the count. A request larger than the stored count logs a line, then
 	/// Assert(false) throws ApplicationException before anything is copied.
 	/// </summary>
-	internal static unsafe void PopFrontData(NativeSession* session, int* destination, int count)
+	internal static unsafe void CopyFrontSamples(NativeSession* session, int* destination, int count)
 	{
 		if (count > *(int*)((nint)session + 24))
 		{
@@ -489,7 +489,7 @@ internal partial class Module1
 	/// 1,000,000 with 2,400 samples stored at rate 48000 gives 1,000,000 - 500,000 = 500,000, the
 	/// time of the front sample.
 	/// </summary>
-	internal static unsafe long GetPlaybackLatency(NativeSession* session)
+	internal static unsafe long GetFrontTimestamp(NativeSession* session)
 	{
 		long latency = *(long*)((nint)session + 40) - *(int*)((nint)session + 24) * 10000000L / *(long*)((nint)session + 32);
 		return latency;
@@ -516,7 +516,7 @@ internal partial class Module1
 		pushCount = count;
 		if (pushCount > available)
 		{
-			WriteBufferedData(session, null, Math.Min(pushCount - available, *(int*)((nint)session + 24)));
+			PopSamples(session, null, Math.Min(pushCount - available, *(int*)((nint)session + 24)));
 			available = GetFreeRoom(session);
 			if (pushCount > available)
 			{
@@ -578,7 +578,7 @@ internal partial class Module1
 		pushCount = count;
 		if (pushCount > available)
 		{
-			WriteBufferedData(session, null, Math.Min(pushCount - available, *(int*)((nint)session + 24)));
+			PopSamples(session, null, Math.Min(pushCount - available, *(int*)((nint)session + 24)));
 			available = GetFreeRoom(session);
 			if (pushCount > available)
 			{
@@ -639,7 +639,7 @@ internal partial class Module1
 		pushCount = count;
 		if (pushCount > available)
 		{
-			WriteBufferedData(session, null, Math.Min(pushCount - available, *(int*)((nint)session + 24)));
+			PopSamples(session, null, Math.Min(pushCount - available, *(int*)((nint)session + 24)));
 			available = GetFreeRoom(session);
 			if (pushCount > available)
 			{

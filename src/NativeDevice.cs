@@ -29,28 +29,28 @@ public partial class NativeDevice : IDisposable {
 		this.Dispose();
 		return;
 	}
-	public unsafe void SetValue(int id, long value) {
-		Module1.PushSamples(this.session, id, value);
+	public unsafe void PushSamples(int count, long timestamp) {
+		Module1.PushSamples(this.session, count, timestamp);
 		return;
 	}
 	public unsafe void Flush() {
 		Module1.ResetCounters(this.session);
 		return;
 	}
-	public unsafe int ReadPrimaryValue() {
-		int result = NativeMethods.SessionReadPrimary(this.session);
+	public unsafe int ReadFront() {
+		int result = NativeMethods.ReadFront(this.session);
 		return result;
 	}
-	public unsafe int ReadSecondaryValue() {
-		int result = NativeMethods.SessionReadSecondary(this.session);
+	public unsafe int ReadBack() {
+		int result = NativeMethods.ReadBack(this.session);
 		return result;
 	}
-	public unsafe int ReadTertiaryValue() {
-		int result = NativeMethods.SessionReadTertiary(this.session);
+	public unsafe int ReadStoredCount() {
+		int result = NativeMethods.ReadStoredCount(this.session);
 		return result;
 	}
-	public unsafe int ReadQuaternaryValue() {
-		int result = NativeMethods.SessionReadQuaternary(this.session);
+	public unsafe int ReadTotal() {
+		int result = NativeMethods.ReadTotal(this.session);
 		return result;
 	}
 	protected virtual void Dispose3([MarshalAs(UnmanagedType.U1)] bool disposing) {

@@ -45,22 +45,22 @@ internal static partial class NativeMethods
 		Unmap(new IntPtr((long)(uint)address), (UIntPtr)(uint)size);
 	}
 
-	public static unsafe int SessionReadPrimary(NativeSession* session)
+	public static unsafe int ReadFront(NativeSession* session)
 	{
 		return session->Front;
 	}
 
-	public static unsafe int SessionReadSecondary(NativeSession* session)
+	public static unsafe int ReadBack(NativeSession* session)
 	{
 		return session->Back;
 	}
 
-	public static unsafe int SessionReadTertiary(NativeSession* session)
+	public static unsafe int ReadStoredCount(NativeSession* session)
 	{
 		return session->Count;
 	}
 
-	public static unsafe int SessionReadQuaternary(NativeSession* session)
+	public static unsafe int ReadTotal(NativeSession* session)
 	{
 		return session->Total;
 	}

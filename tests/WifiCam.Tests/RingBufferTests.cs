@@ -10,7 +10,7 @@ public unsafe class RingBufferTests
 
 	private static int[] Counters(NativeDevice device)
 	{
-		return new[] { device.ReadPrimaryValue(), device.ReadSecondaryValue(), device.ReadTertiaryValue(), device.ReadQuaternaryValue() };
+		return new[] { device.ReadFront(), device.ReadBack(), device.ReadStoredCount(), device.ReadTotal() };
 	}
 
 	private static int[] Pop(NativeSession* session, int count)
@@ -18,7 +18,7 @@ public unsafe class RingBufferTests
 		int[] samples = new int[count];
 		fixed (int* destination = samples)
 		{
-			Module1.WriteBufferedData(session, destination, count);
+			Module1.PopSamples(session, destination, count);
 		}
 		return samples;
 	}
@@ -28,10 +28,10 @@ public unsafe class RingBufferTests
 	{
 		NativeDevice device = new NativeDevice(1000, 48000);
 		NativeSession* session = SessionOf(device);
-		device.SetValue(480, 1000000);
+		device.PushSamples(480, 1000000);
 		Assert.Equal(new[] { 0, 480, 480, 480 }, Counters(device));
 		Assert.Equal(1100000L, Module1.GetTimestamp(session));
-		Assert.Equal(1000000L, Module1.GetPlaybackLatency(session));
+		Assert.Equal(1000000L, Module1.GetFrontTimestamp(session));
 		Assert.Equal(new int[480], Pop(session, 480));
 		Assert.Equal(new[] { 480, 480, 0, 480 }, Counters(device));
 		device.Flush();
@@ -49,7 +49,7 @@ public unsafe class RingBufferTests
 			devices[i] = new NativeDevice(48000, 48000);
 			int first = i + 1;
 			Module1.PushIntSamples(SessionOf(devices[i]), &first, 1, 4, 0);
-			devices[i].SetValue(479, 0);
+			devices[i].PushSamples(479, 0);
 		}
 		for (int i = 0; i < devices.Length; i++)
 		{
@@ -64,10 +64,10 @@ public unsafe class RingBufferTests
 	{
 		using (NativeDevice device = new NativeDevice(1000, 48000))
 		{
-			device.SetValue(900, 0);
-			device.SetValue(250, 0);
+			device.PushSamples(900, 0);
+			device.PushSamples(250, 0);
 			Assert.Equal(new[] { 150, 150, 1000, 1150 }, Counters(device));
-			device.SetValue(2500, 0);
+			device.PushSamples(2500, 0);
 			Assert.Equal(new[] { 150, 150, 1000, 2150 }, Counters(device));
 		}
 	}
@@ -120,9 +120,9 @@ public unsafe class RingBufferTests
 	{
 		using (NativeDevice device = new NativeDevice(8, 48000))
 		{
-			device.SetValue(2, 0);
+			device.PushSamples(2, 0);
 			Assert.Throws<ApplicationException>(() => Pop(SessionOf(device), 3));
-			Assert.Equal(2, device.ReadTertiaryValue());
+			Assert.Equal(2, device.ReadStoredCount());
 		}
 	}
 }

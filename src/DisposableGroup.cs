@@ -108,7 +108,7 @@ public sealed partial class DisposableGroup : IDisposable {
 		}
 		return;
 	}
-	protected void Dispose5([MarshalAs(UnmanagedType.U1)] bool disposing) {
+	protected void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
 		if (disposing)
 		{
 			this.Destroy();
@@ -120,7 +120,7 @@ public sealed partial class DisposableGroup : IDisposable {
 		return;
 	}
 	public void Dispose() {
-		this.Dispose5(true);
+		this.Dispose(true);
 		GC.SuppressFinalize(this);
 		return;
 	}

@@ -97,7 +97,7 @@ public partial class FrameNode : IValueProvider, IDisposable {
 			return;
 		}
 	}
-	protected virtual void Dispose2([MarshalAs(UnmanagedType.U1)] bool disposing) {
+	protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
 		if (disposing)
 		{
 			this.Destroy();
@@ -109,7 +109,7 @@ public partial class FrameNode : IValueProvider, IDisposable {
 		return;
 	}
 	public void Dispose() {
-		this.Dispose2(true);
+		this.Dispose(true);
 		GC.SuppressFinalize(this);
 		return;
 	}

@@ -22,7 +22,7 @@ public class LockScope : IDisposable
         this.lockTarget = null;
     }
 
-    protected virtual void Dispose4([MarshalAs(UnmanagedType.U1)] bool disposing)
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
     {
         if (disposing)
         {
@@ -32,7 +32,7 @@ public class LockScope : IDisposable
 
     public void Dispose()
     {
-        this.Dispose4(true);
+        this.Dispose(true);
         GC.SuppressFinalize(this);
     }
 }

@@ -53,7 +53,7 @@ public partial class NativeDevice : IDisposable {
 		int result = NativeMethods.ReadTotal(this.session);
 		return result;
 	}
-	protected virtual void Dispose3([MarshalAs(UnmanagedType.U1)] bool disposing) {
+	protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
 		if (disposing)
 		{
 			this.Destroy();
@@ -65,7 +65,7 @@ public partial class NativeDevice : IDisposable {
 		return;
 	}
 	public void Dispose() {
-		this.Dispose3(true);
+		this.Dispose(true);
 		GC.SuppressFinalize(this);
 		return;
 	}

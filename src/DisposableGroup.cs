@@ -94,7 +94,7 @@ public sealed partial class DisposableGroup : IDisposable {
 		this.Cleanup();
 		return;
 	}
-	public void DisposeEntries() {
+	public void BindEntries() {
 		if ((entries != null ? true : false))
 		{
 			if ((entries[0] != null ? true : false))

@@ -231,7 +231,7 @@ internal partial class Module1
 		return vector;
 	}
 
-	internal static unsafe SurfaceFormat* IdentityCw(SurfaceFormat* format)
+	internal static unsafe SurfaceFormat* IdentitySurfaceFormat(SurfaceFormat* format)
 	{
 		return format;
 	}
@@ -296,68 +296,68 @@ internal partial class Module1
 
 	/// <summary>
 	/// Does the same as the overloads above, and also passes the address 12 bytes in, just past the
-	/// three floats, to IdentityCw as a SurfaceFormat; every overload down to vf matches this one.
+	/// three floats, to IdentitySurfaceFormat; every overload down to vf matches this one.
 	/// </summary>
 	internal static unsafe gl* InitializeVertex(gl* vertex)
 	{
 		IdentityVector3Data((Vector3Data*)vertex);
-		IdentityCw((SurfaceFormat*)((nint)vertex + 12));
+		IdentitySurfaceFormat((SurfaceFormat*)((nint)vertex + 12));
 		return vertex;
 	}
 
 	internal static unsafe tb* InitializeVertex(tb* vertex)
 	{
 		IdentityVector3Data((Vector3Data*)vertex);
-		IdentityCw((SurfaceFormat*)((nint)vertex + 12));
+		IdentitySurfaceFormat((SurfaceFormat*)((nint)vertex + 12));
 		return vertex;
 	}
 
 	internal static unsafe vl* InitializeVertex(vl* vertex)
 	{
 		IdentityVector3Data((Vector3Data*)vertex);
-		IdentityCw((SurfaceFormat*)((nint)vertex + 12));
+		IdentitySurfaceFormat((SurfaceFormat*)((nint)vertex + 12));
 		return vertex;
 	}
 
 	internal static unsafe q8* InitializeVertex(q8* vertex)
 	{
 		IdentityVector3Data((Vector3Data*)vertex);
-		IdentityCw((SurfaceFormat*)((nint)vertex + 12));
+		IdentitySurfaceFormat((SurfaceFormat*)((nint)vertex + 12));
 		return vertex;
 	}
 
 	internal static unsafe te* InitializeVertex(te* vertex)
 	{
 		IdentityVector3Data((Vector3Data*)vertex);
-		IdentityCw((SurfaceFormat*)((nint)vertex + 12));
+		IdentitySurfaceFormat((SurfaceFormat*)((nint)vertex + 12));
 		return vertex;
 	}
 
 	internal static unsafe q9* InitializeVertex(q9* vertex)
 	{
 		IdentityVector3Data((Vector3Data*)vertex);
-		IdentityCw((SurfaceFormat*)((nint)vertex + 12));
+		IdentitySurfaceFormat((SurfaceFormat*)((nint)vertex + 12));
 		return vertex;
 	}
 
 	internal static unsafe tg* InitializeVertex(tg* vertex)
 	{
 		IdentityVector3Data((Vector3Data*)vertex);
-		IdentityCw((SurfaceFormat*)((nint)vertex + 12));
+		IdentitySurfaceFormat((SurfaceFormat*)((nint)vertex + 12));
 		return vertex;
 	}
 
 	internal static unsafe tf* InitializeVertex(tf* vertex)
 	{
 		IdentityVector3Data((Vector3Data*)vertex);
-		IdentityCw((SurfaceFormat*)((nint)vertex + 12));
+		IdentitySurfaceFormat((SurfaceFormat*)((nint)vertex + 12));
 		return vertex;
 	}
 
 	internal static unsafe vf* InitializeVertex(vf* vertex)
 	{
 		IdentityVector3Data((Vector3Data*)vertex);
-		IdentityCw((SurfaceFormat*)((nint)vertex + 12));
+		IdentitySurfaceFormat((SurfaceFormat*)((nint)vertex + 12));
 		return vertex;
 	}
 

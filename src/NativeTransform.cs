@@ -1,6 +1,6 @@
 /*
- * Owns a native three-float record. SetIdentity writes 1 into all three floats, and Invert, Scale
- * and the two Read methods pass the pointer to Module1 helpers. FreeNative frees the block once
+ * Owns a native three-float record. SetIdentity writes 1 into all three floats, and Invert, Scale,
+ * Length and LengthSquared pass the pointer to Module1 helpers. FreeNative frees the block once
  * and nulls the pointer, so later disposal does nothing further.
  */
 using System;
@@ -76,15 +76,16 @@ public sealed class NativeTransform : IDisposable
 	}
 
 	/// <summary>
-	/// The two Read methods return what Module1.Length and Module1.LengthSquared give for the record.
+	/// Length and LengthSquared return what Module1.Length and Module1.LengthSquared give for the
+	/// record.
 	/// </summary>
-	public unsafe float ReadFirst()
+	public unsafe float Length()
 	{
 		float result = Module1.Length(native);
 		return result;
 	}
 
-	public unsafe float ReadSecond()
+	public unsafe float LengthSquared()
 	{
 		float result = Module1.LengthSquared(native);
 		return result;

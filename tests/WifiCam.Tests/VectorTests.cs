@@ -51,12 +51,12 @@ public unsafe class VectorTests
 	{
 		using (NativeTransform vector = new NativeTransform(1, 2, 2))
 		{
-			Assert.Equal(3f, vector.ReadFirst(), 5);
+			Assert.Equal(3f, vector.Length(), 5);
 			vector.Scale(2);
 			vector.Invert();
 			Assert.Equal(-2f, vector.X);
 			Assert.Equal(-4f, vector.Pointer->Z);
-			Assert.Equal(36f, vector.ReadSecond(), 4);
+			Assert.Equal(36f, vector.LengthSquared(), 4);
 		}
 	}
 

@@ -58,7 +58,7 @@ public unsafe class VideoTests
 			VideoEngine.SetState(texture, 7);
 			Assert.True(Direct3D9.GetTexture(VideoEngine.GetDevicePointer(), out flags) == texture.GetSurface());
 			Assert.Equal(7u, flags);
-			group.DisposeEntries();
+			group.BindEntries();
 			NativeHandle* bound = Direct3D9.GetTexture(VideoEngine.GetDevicePointer(), out flags);
 			Assert.True(bound != null && bound != texture.GetSurface());
 			Assert.Equal(0u, flags);

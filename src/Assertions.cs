@@ -77,8 +77,7 @@ public class Assertions
 			stopwatch.Stop();
 			stopwatch.Reset();
 		}
-		int index = timerCount;
-		WriteOutput(index + " (" + name + ")");
+		WriteOutput(timerCount + " (" + name + ")");
 		timerCount++;
 		stopwatch.Start();
 		lastElapsed = 0.0;
@@ -99,7 +98,7 @@ public class Assertions
 		{
 			BeginNamedTimer("");
 		}
-		double elapsed = (double)stopwatch.ElapsedTicks / (double)Stopwatch.Frequency * 1000.0;
+		double elapsed = (double)stopwatch.ElapsedTicks / Stopwatch.Frequency * 1000.0;
 		WriteOutput($" {elapsed - lastElapsed:0.000}ms ({elapsed:0.000}ms)  : " + name);
 		lastElapsed = elapsed;
 	}

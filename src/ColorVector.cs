@@ -22,7 +22,7 @@ public sealed class ColorVector : IDisposable
 
 	private unsafe void FreeNative()
 	{
-		if (!(native == null))
+		if (native != null)
 		{
 			NativeMethods.Free(native);
 			native = null;
@@ -51,12 +51,9 @@ public sealed class ColorVector : IDisposable
 	/// </summary>
 	public unsafe void SetIdentity()
 	{
-		float* ptr = (float*)((nint)native + 12);
-		*ptr = 1f;
-		float* ptr2 = (float*)((nint)native + 8);
-		*ptr2 = 1f;
-		float* ptr3 = (float*)((nint)native + 4);
-		*ptr3 = 1f;
+		*(float*)((nint)native + 12) = 1f;
+		*(float*)((nint)native + 8) = 1f;
+		*(float*)((nint)native + 4) = 1f;
 		*(float*)native = 1f;
 	}
 
@@ -69,8 +66,7 @@ public sealed class ColorVector : IDisposable
 	{
 		get
 		{
-			NativeVector4* result = native;
-			return result;
+			return native;
 		}
 	}
 

@@ -9,6 +9,5 @@ public sealed partial class DisposableGroup {
 		this.entries = new List<TextureSurface>();
 		this.entries.Add(new TextureSurface(width, height, textureWidth, textureHeight));
 		this.entries.Add(new TextureSurface(width, height, textureWidth, textureHeight));
-		return;
 	}
 }

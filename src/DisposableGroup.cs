@@ -26,10 +26,7 @@ public sealed partial class DisposableGroup : IDisposable {
 			while (enumerator.MoveNext()) {
 				entry = enumerator.Current;
 				if (entry != null) {
-					IDisposable disposable = (entry as IDisposable);
-					if (disposable != null) {
-						disposable.Dispose();
-					}
+					entry.Dispose();
 					entry = null;
 				}
 			}
@@ -41,72 +38,59 @@ public sealed partial class DisposableGroup : IDisposable {
 			}
 			entries = null;
 		}
-		return;
 	}
 	public DisposableGroup(int width, int height, int textureWidth, int textureHeight) {
 		this.Initialize(width, height, textureWidth, textureHeight);
-		return;
 	}
 	int Enabled {
 		get {
-			int result = (disabled == 0 ? 1 : 0);
-			return result;
+			return disabled == 0 ? 1 : 0;
 		}
 		set {
-			int result = (value == 0 ? 1 : 0);
-			disabled = result;
-			return;
+			disabled = value == 0 ? 1 : 0;
 		}
 	}
 	public DisposableGroup(int width, int height) {
 		this.Initialize(width, height, width, height);
-		return;
 	}
 	void Cleanup() {
 		this.ReleaseEntries();
-		return;
 	}
 	public int Width {
 		get {
-			int result = width;
-			return result;
+			return width;
 		}
 	}
 	public int Height {
 		get {
-			int result = height;
-			return result;
+			return height;
 		}
 	}
 	public int TextureWidth {
 		get {
-			int result = textureWidth;
-			return result;
+			return textureWidth;
 		}
 	}
 	public int TextureHeight {
 		get {
-			int result = textureHeight;
-			return result;
+			return textureHeight;
 		}
 	}
 	void Destroy() {
 		this.Cleanup();
-		return;
 	}
 	public void BindEntries() {
-		if ((entries != null ? true : false))
+		if (entries != null)
 		{
-			if ((entries[0] != null ? true : false))
+			if (entries[0] != null)
 			{
 				VideoEngine.SetStateDefault(entries[0]);
 			}
-			if ((entries[1] != null ? true : false))
+			if (entries[1] != null)
 			{
 				VideoEngine.SetStateDefault(entries[1]);
 			}
 		}
-		return;
 	}
 	protected void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
 		if (disposing)
@@ -117,11 +101,9 @@ public sealed partial class DisposableGroup : IDisposable {
 		{
 			this.Cleanup();
 		}
-		return;
 	}
 	public void Dispose() {
 		this.Dispose(true);
 		GC.SuppressFinalize(this);
-		return;
 	}
 }

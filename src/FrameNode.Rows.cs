@@ -3,17 +3,14 @@ using System.Runtime.InteropServices;
 public partial class FrameNode {
 	public int Count {
 		get {
-			int result = this.count;
-			return result;
+			return this.count;
 		}
 		set {
 			this.count = value;
-			return;
 		}
 	}
 	public unsafe int GetRawValue(int row, int column) {
-		int result = this.data[row * this.channel + column];
-		return result;
+		return this.data[row * this.channel + column];
 	}
 	public unsafe FrameNode Transform(int position, double* first, double* second, [MarshalAs(UnmanagedType.U1)] bool normalize) {
 		int column = ((this.channel > 1) ? 1 : 0);
@@ -61,6 +58,5 @@ public partial class FrameNode {
 		this.Previous = null;
 		this.Next = null;
 		this.data = null;
-		return;
 	}
 }

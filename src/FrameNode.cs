@@ -27,74 +27,59 @@ public partial class FrameNode : IValueProvider, IDisposable {
 	float scale;
 
 	public FrameNode() {
-		return;
 	}
 	void Destroy() {
 		this.ReleaseNative();
-		return;
 	}
 	public int Channel {
 		get {
-			int result = this.channel;
-			return result;
+			return this.channel;
 		}
 		set {
 			this.channel = value;
-			return;
 		}
 	}
 	public long Timestamp {
 		get {
-			long result = this.timestamp;
-			return result;
+			return this.timestamp;
 		}
 		set {
 			this.timestamp = value;
-			return;
 		}
 	}
 	public unsafe int* Data {
 		get {
-			int* result = this.data;
-			return result;
+			return this.data;
 		}
 		set {
 			this.data = value;
-			return;
 		}
 	}
 	public bool IsKeyFrame {
 		[return: MarshalAs(UnmanagedType.U1)]
 		get {
-			bool result = this.keyFrame;
-			return result;
+			return this.keyFrame;
 		}
 		[param: MarshalAs(UnmanagedType.U1)]
 		set {
 			this.keyFrame = value;
-			return;
 		}
 	}
 	public double GetNormalizedValue(int row, int column) {
-		double result = this.GetRawValue(row, column) / 2147483647.0;
-		return result;
+		return this.GetRawValue(row, column) / 2147483647.0;
 	}
 	public unsafe FrameNode Transform(double position, double* first, double* second) {
-		FrameNode result = this.Transform(position, first, second, true);
-		return result;
+		return this.Transform(position, first, second, true);
 	}
 	public unsafe FrameNode Transform(int position, double* first, double* second) {
-		FrameNode result = this.Transform(position, first, second, true);
-		return result;
+		return this.Transform(position, first, second, true);
 	}
 	public float Scale {
 		get {
-			float result = this.scale;
-			return result;
+			return this.scale;
 		}
 		set {
 			this.scale = value;
-			return;
 		}
 	}
 	protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
@@ -106,11 +91,9 @@ public partial class FrameNode : IValueProvider, IDisposable {
 		{
 			this.ReleaseNative();
 		}
-		return;
 	}
 	public void Dispose() {
 		this.Dispose(true);
 		GC.SuppressFinalize(this);
-		return;
 	}
 }

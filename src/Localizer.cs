@@ -10,8 +10,7 @@ internal class Localizer {
 	static ResourceDictionary dictionary;
 	static Localizer() {
 		WifiCam.Language language = WifiCam.InterfaceLanguage.Current;
-		Stream stream = null;
-		stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(Module1.GetMessageDictionaryFile(language));
+		Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(Module1.GetMessageDictionaryFile(language));
 		Localizer.dictionary = XamlReader.Load(stream) as ResourceDictionary;
 		stream.Dispose();
 		Assertions.Trace("Lang = " + (language));
@@ -28,8 +27,7 @@ internal class Localizer {
 		}
 		catch (Exception ex)
 		{
-			Exception exp = ex;
-			Assertions.Trace(exp.ToString());
+			Assertions.Trace(ex.ToString());
 		}
 		return result;
 	}

@@ -29,7 +29,7 @@ public sealed partial class Matrix4 : IValueProvider, IDisposable
 
 	private unsafe void FreeNative()
 	{
-		if (!(IntPtr.Zero == (nint)native))
+		if (native != null)
 		{
 			NativeMethods.Free(native);
 			native = null;
@@ -43,8 +43,7 @@ public sealed partial class Matrix4 : IValueProvider, IDisposable
 
 	public unsafe object GetValue()
 	{
-		object result = new Matrix4(Pointer);
-		return result;
+		return new Matrix4(Pointer);
 	}
 
 	public unsafe void RotateDegrees(float degrees, float x, float y, float z)
@@ -81,18 +80,14 @@ public sealed partial class Matrix4 : IValueProvider, IDisposable
 	/// </summary>
 	public unsafe ColorVector GetRow(int row)
 	{
-		ColorVector result = new ColorVector(*(float*)((nint)native + row * 16), *(float*)((nint)native + row * 16 + 4), *(float*)((nint)native + row * 16 + 8), *(float*)((nint)native + row * 16 + 12));
-		return result;
+		return new ColorVector(*(float*)((nint)native + row * 16), *(float*)((nint)native + row * 16 + 4), *(float*)((nint)native + row * 16 + 8), *(float*)((nint)native + row * 16 + 12));
 	}
 
 	public unsafe Matrix* Pointer
 	{
 		get
 		{
-			// Wraps the raw pointer in an IntPtr and casts it back, which yields the same address
-			// as a Matrix pointer.
-			Matrix* result = (Matrix*)(void*)new IntPtr(native);
-			return result;
+			return (Matrix*)native;
 		}
 	}
 
@@ -113,8 +108,7 @@ public sealed partial class Matrix4 : IValueProvider, IDisposable
 			text += string.Format("{0, 12}, {1, 12}, {2, 12}, {3, 12}\n", array);
 		}
 		text += "--------";
-		string result = text;
-		return result;
+		return text;
 	}
 
 	protected void DisposeCore([MarshalAs(UnmanagedType.U1)] bool disposing)

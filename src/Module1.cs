@@ -31,8 +31,7 @@ internal partial class Module1
 		{
 			NativeMethods.Free(buffer);
 		}
-		void* result = buffer;
-		return result;
+		return buffer;
 	}
 
 	internal static unsafe void* FinalizeT1(t1.a* buffer, uint flags)
@@ -42,8 +41,7 @@ internal partial class Module1
 		{
 			NativeMethods.Free(buffer);
 		}
-		void* result = buffer;
-		return result;
+		return buffer;
 	}
 
 	internal static unsafe void* FinalizeTl(tl.a* buffer, uint flags)
@@ -53,8 +51,7 @@ internal partial class Module1
 		{
 			NativeMethods.Free(buffer);
 		}
-		void* result = buffer;
-		return result;
+		return buffer;
 	}
 
 	/// <summary>
@@ -78,25 +75,20 @@ internal partial class Module1
 
 	internal static unsafe char* ReadDefaultText(PixelRef* pixel)
 	{
-		char* text;
 		on tag;
 		// ReadStringAt does not use tag; the text pointer comes from ReadBufferPointer.
-		text = ReadStringAt(pixel, tag);
-		return text;
+		return ReadStringAt(pixel, tag);
 	}
 
 	internal static unsafe jq* SelectFirst(jq* target, PixelRef* first, PixelRef* last)
 	{
-		jq* result = target;
-		return result;
+		return target;
 	}
 
 	internal static unsafe em CreateEmPair(float** first, float** last)
 	{
-		em result;
 		em tag;
-		result = tag;
-		return result;
+		return tag;
 	}
 
 	internal static unsafe void ConfigureSamples(float* first, float* last, NativeRecordB* config, em tag)
@@ -115,8 +107,7 @@ internal partial class Module1
 		{
 			NativeMethods.Free(item);
 		}
-		void* result = item;
-		return result;
+		return item;
 	}
 
 	/// <summary>
@@ -125,16 +116,10 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void ReleaseOpHandle(op* handle)
 	{
-		wg* item;
-		void* released;
-		item = (wg*)GetItem((adp*)handle);
+		wg* item = (wg*)GetItem((adp*)handle);
 		if (item != null)
 		{
-			released = FinalizeWg(item, 1U);
-		}
-		else
-		{
-			released = null;
+			FinalizeWg(item, 1U);
 		}
 	}
 
@@ -146,14 +131,12 @@ internal partial class Module1
 	internal static unsafe PixelRef* AdvancePointer(PixelRef* pixel, int offset)
 	{
 		Advance((eq*)pixel, offset);
-		PixelRef* result = pixel;
-		return result;
+		return pixel;
 	}
 
 	internal static unsafe char* ReadStringAt(PixelRef* pixel, on tag)
 	{
-		char* text = ReadBufferPointer(pixel);
-		return text;
+		return ReadBufferPointer(pixel);
 	}
 
 	internal static unsafe void PublishAdo(ado* target, wg* item, adp* parent)
@@ -168,22 +151,18 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe char* ReadBufferPointer(PixelRef* pixel)
 	{
-		char* text = (char*)*(int*)((nint)pixel + 4);
-		return text;
+		return (char*)*(int*)((nint)pixel + 4);
 	}
 
 	internal static unsafe jq* SelectSecond(jq* target, float** source)
 	{
-		jq* result = target;
-		return result;
+		return target;
 	}
 
 	internal static unsafe float* ReadFloatPointer(float** source)
 	{
-		float* value;
 		nm tag;
-		value = LoadFloatPointer(source, tag);
-		return value;
+		return LoadFloatPointer(source, tag);
 	}
 
 	/// <summary>
@@ -194,18 +173,16 @@ internal partial class Module1
 	{
 		while (0U < count)
 		{
-			float num = *value;
-			*destination = num;
+			*destination = *value;
 			count--;
-			destination = destination + 1;
+			destination++;
 		}
 	}
 
 	internal static unsafe float* LoadFloatPointer(float** source, nm tag)
 	{
 		// Takes the first 32 bits at source as an address.
-		float* value = (float*)*(int*)source;
-		return value;
+		return (float*)*(int*)source;
 	}
 
 	#endregion
@@ -491,14 +468,12 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe long GetFrontTimestamp(NativeSession* session)
 	{
-		long latency = *(long*)((nint)session + 40) - *(int*)((nint)session + 24) * 10000000L / *(long*)((nint)session + 32);
-		return latency;
+		return *(long*)((nint)session + 40) - *(int*)((nint)session + 24) * 10000000L / *(long*)((nint)session + 32);
 	}
 
 	internal static unsafe long GetTimestamp(NativeSession* session)
 	{
-		long timestamp = *(long*)((nint)session + 40);
-		return timestamp;
+		return *(long*)((nint)session + 40);
 	}
 
 	/// <summary>
@@ -694,10 +669,8 @@ internal partial class Module1
 	/// </summary>
 	internal static string GetMessageDictionaryFile(WifiCam.Language language)
 	{
-		WifiCam.Language selected;
 		string result;
-		selected = language;
-		switch ((WifiCam.Language)selected)
+		switch (language)
 		{
 		case WifiCam.Language.Japanese:
 			result = "MessageDictionaryJP.xaml";

@@ -22,7 +22,7 @@ public sealed partial class NativeBuffer3 : IValueProvider, IDisposable
 
 	private unsafe void FreeNative()
 	{
-		if (!(native == null))
+		if (native != null)
 		{
 			NativeMethods.Free(native);
 			native = null;
@@ -39,8 +39,7 @@ public sealed partial class NativeBuffer3 : IValueProvider, IDisposable
 	/// </summary>
 	public unsafe object GetValue()
 	{
-		object result = new NativeBuffer3(native);
-		return result;
+		return new NativeBuffer3(native);
 	}
 
 	public unsafe float X
@@ -60,8 +59,7 @@ public sealed partial class NativeBuffer3 : IValueProvider, IDisposable
 	/// </summary>
 	public unsafe void SetDefaults()
 	{
-		float* ptr = (float*)((nint)native + 4);
-		*ptr = 1f;
+		*(float*)((nint)native + 4) = 1f;
 		*(float*)native = 1f;
 	}
 
@@ -74,8 +72,7 @@ public sealed partial class NativeBuffer3 : IValueProvider, IDisposable
 	{
 		get
 		{
-			BufferDesc* result = native;
-			return result;
+			return native;
 		}
 	}
 

@@ -5,13 +5,10 @@ public sealed partial class NativeBufferOwner {
 			NativeMethods.Free(this.buffer);
 			this.buffer = null;
 		}
-		return;
 	}
 	public override void Release() {
 		this.ReleaseBuffer();
-		return;
 	}
 	public override void Acquire() {
-		return;
 	}
 }

@@ -5,7 +5,6 @@ public sealed partial class NativeBufferOwner : DisposableBase {
 	unsafe NativeBuffer* buffer;
 	void Destroy() {
 		this.ReleaseBuffer();
-		return;
 	}
 	protected sealed override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
 		if (disposing)
@@ -30,6 +29,5 @@ public sealed partial class NativeBufferOwner : DisposableBase {
 				base.Dispose(false);
 			}
 		}
-		return;
 	}
 }

@@ -14,7 +14,6 @@ public partial class NativeDevice : IDisposable {
 		this.session->Buffer = NativeMethods.AllocateLow(capacity * 4);
 		this.session->Capacity = capacity;
 		this.session->Rate = samplesPerSecond;
-		return;
 	}
 	unsafe void Destroy() {
 		if (this.session != null)
@@ -23,35 +22,27 @@ public partial class NativeDevice : IDisposable {
 			Marshal.FreeHGlobal((IntPtr)this.session);
 			this.session = null;
 		}
-		return;
 	}
 	void Close() {
 		this.Dispose();
-		return;
 	}
 	public unsafe void PushSamples(int count, long timestamp) {
 		Module1.PushSamples(this.session, count, timestamp);
-		return;
 	}
 	public unsafe void Flush() {
 		Module1.ResetCounters(this.session);
-		return;
 	}
 	public unsafe int ReadFront() {
-		int result = NativeMethods.ReadFront(this.session);
-		return result;
+		return NativeMethods.ReadFront(this.session);
 	}
 	public unsafe int ReadBack() {
-		int result = NativeMethods.ReadBack(this.session);
-		return result;
+		return NativeMethods.ReadBack(this.session);
 	}
 	public unsafe int ReadStoredCount() {
-		int result = NativeMethods.ReadStoredCount(this.session);
-		return result;
+		return NativeMethods.ReadStoredCount(this.session);
 	}
 	public unsafe int ReadTotal() {
-		int result = NativeMethods.ReadTotal(this.session);
-		return result;
+		return NativeMethods.ReadTotal(this.session);
 	}
 	protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
 		if (disposing)
@@ -62,11 +53,9 @@ public partial class NativeDevice : IDisposable {
 		{
 			this.Close();
 		}
-		return;
 	}
 	public void Dispose() {
 		this.Dispose(true);
 		GC.SuppressFinalize(this);
-		return;
 	}
 }

@@ -21,7 +21,7 @@ public sealed class NativeTransform : IDisposable
 
 	private unsafe void FreeNative()
 	{
-		if (!(native == null))
+		if (native != null)
 		{
 			NativeMethods.Free(native);
 			native = null;
@@ -47,8 +47,7 @@ public sealed class NativeTransform : IDisposable
 
 	public unsafe void SetIdentity()
 	{
-		float* ptr = (float*)((nint)native + 8);
-		*ptr = 1f;
+		*(float*)((nint)native + 8) = 1f;
 		*(float*)((nint)native + 4) = 1f;
 		*(float*)native = 1f;
 	}
@@ -62,8 +61,7 @@ public sealed class NativeTransform : IDisposable
 	{
 		get
 		{
-			NativeVector3* result = native;
-			return result;
+			return native;
 		}
 	}
 
@@ -81,14 +79,12 @@ public sealed class NativeTransform : IDisposable
 	/// </summary>
 	public unsafe float Length()
 	{
-		float result = Module1.Length(native);
-		return result;
+		return Module1.Length(native);
 	}
 
 	public unsafe float LengthSquared()
 	{
-		float result = Module1.LengthSquared(native);
-		return result;
+		return Module1.LengthSquared(native);
 	}
 
 	/// <summary>

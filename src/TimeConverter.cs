@@ -19,25 +19,22 @@ public class TimeConverter {
 	static object syncRoot = new object();
 	static TimeConverter() {
 		NativeMethods.SetTimerResolution(1u);
-		return;
 	}
 	public static long Nanoseconds {
 		get {
 			long result = 0;
 			using (LockScope scope = new LockScope(TimeConverter.syncRoot))
 			{
-				result = (long)NativeMethods.GetTimeMilliseconds() * TimeConverter.NanosPerMillisecond;
+				result = NativeMethods.GetTimeMilliseconds() * TimeConverter.NanosPerMillisecond;
 			}
 			return result;
 		}
 	}
 	public static long NanosToTicks(long nanos) {
-		long result = nanos / 100L;
-		return result;
+		return nanos / 100L;
 	}
 	public static long TicksToNanos(long ticks) {
-		long result = ticks * 100L;
-		return result;
+		return ticks * 100L;
 	}
 	public static long UnixSeconds {
 		get {
@@ -49,7 +46,6 @@ public class TimeConverter {
 		}
 	}
 	public static long UnixSecondsToTicks(long seconds) {
-		long result = seconds * 10000000L + 621355968000000000L;
-		return result;
+		return seconds * 10000000L + 621355968000000000L;
 	}
 }

@@ -15,7 +15,6 @@ public partial class VideoEngine {
 		VideoEngine.height = height;
 		VideoEngine.syncRoot = new object();
 		VideoEngine.ready = true;
-		return;
 	}
 	static Matrix4 CreateProjection(float x, float y) {
 		Matrix4 result = new Matrix4();
@@ -23,8 +22,7 @@ public partial class VideoEngine {
 		return result;
 	}
 	static Matrix4 CreateView(float x, float y) {
-		Matrix4 result = new Matrix4();
-		return result;
+		return new Matrix4();
 	}
 	public static unsafe ImageBuffer CreateSurface(int type, int width, int height, [MarshalAs(UnmanagedType.U1)] bool initialize, int format) {
 		int length = width * height;
@@ -41,8 +39,7 @@ public partial class VideoEngine {
 		return result;
 	}
 	public static ImageBuffer CreateSurface(int type, SurfaceFormat surfaceFormat, int width, int height, [MarshalAs(UnmanagedType.U1)] bool initialize) {
-		ImageBuffer result = VideoEngine.CreateSurface(type, width, height, initialize, surfaceFormat.Value);
-		return result;
+		return VideoEngine.CreateSurface(type, width, height, initialize, surfaceFormat.Value);
 	}
 	static unsafe void Prepare(IProcessingUnit unit) {
 		if (VideoEngine.context.source != unit)
@@ -50,11 +47,9 @@ public partial class VideoEngine {
 			int hr = Direct3D9.SetTexture(VideoEngine.renderer, null, 0);
 			if (hr < 0) ErrorThrower.ThrowOnFailure(hr, "SetTexture failed");
 		}
-		return;
 	}
 	static unsafe void Apply(uint flags) {
 		int hr = Direct3D9.SetTexture(VideoEngine.renderer, VideoEngine.context.source.GetSurface(), flags);
 		if (hr < 0) ErrorThrower.ThrowOnFailure(hr, "SetTexture failed");
-		return;
 	}
 }

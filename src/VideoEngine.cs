@@ -39,78 +39,60 @@ public partial class VideoEngine {
 	static Matrix4 world;
 	static void SetProjection(float x, float y) {
 		VideoEngine.projection = VideoEngine.CreateProjection(x, y);
-		return;
 	}
 	static void SetView(float x, float y) {
 		VideoEngine.view = VideoEngine.CreateView(x, y);
-		return;
 	}
 	[return: MarshalAs(UnmanagedType.U1)]
 	public static bool IsReady() {
-		bool result = VideoEngine.ready;
-		return result;
+		return VideoEngine.ready;
 	}
 	public static ToggleState2 GetState() {
-		ToggleState2 result = (!(VideoEngine.IsReady()) ? ToggleState2.Off : ToggleState2.On);
-		return result;
+		return !VideoEngine.IsReady() ? ToggleState2.Off : ToggleState2.On;
 	}
 	public static uint GetFlags() {
-		uint result = (!(VideoEngine.IsReady()) ? 0u : 512u);
-		return result;
+		return !VideoEngine.IsReady() ? 0u : 512u;
 	}
 	public static int GetDefaultValue() {
-		int result = 0;
-		return result;
+		return 0;
 	}
 	public static unsafe NativeSurfaceHandle* GetHandlePointer() {
-		NativeSurfaceHandle* result = (NativeSurfaceHandle*)VideoEngine.surfaceHandle.ToPointer();
-		return result;
+		return (NativeSurfaceHandle*)VideoEngine.surfaceHandle.ToPointer();
 	}
 	public static unsafe NativeRenderer* GetDevicePointer() {
-		NativeRenderer* result = VideoEngine.renderer;
-		return result;
+		return VideoEngine.renderer;
 	}
 	public static unsafe IntPtr GetDeviceHandle() {
-		IntPtr result = new IntPtr((void*)VideoEngine.renderer);
-		return result;
+		return new IntPtr(VideoEngine.renderer);
 	}
 	public static unsafe NativeContext* GetContextPointer() {
-		NativeContext* result = VideoEngine.nativeContext;
-		return result;
+		return VideoEngine.nativeContext;
 	}
 	public static unsafe IntPtr GetContextHandle() {
-		IntPtr result = new IntPtr((void*)VideoEngine.nativeContext);
-		return result;
+		return new IntPtr(VideoEngine.nativeContext);
 	}
 	public static ImageBuffer CreateSurface(int type, int width, int height, [MarshalAs(UnmanagedType.U1)] bool initialize) {
-		ImageBuffer result = VideoEngine.CreateSurface(type, width, height, initialize, 0);
-		return result;
+		return VideoEngine.CreateSurface(type, width, height, initialize, 0);
 	}
 	public static ImageBuffer CreateSurface(int type, int width, int height) {
-		ImageBuffer result = VideoEngine.CreateSurface(type, width, height, true);
-		return result;
+		return VideoEngine.CreateSurface(type, width, height, true);
 	}
 	public static ImageBuffer CreateSurface(int type, SurfaceFormat surfaceFormat, int width, int height) {
-		ImageBuffer result = VideoEngine.CreateSurface(type, surfaceFormat, width, height, true);
-		return result;
+		return VideoEngine.CreateSurface(type, surfaceFormat, width, height, true);
 	}
 	public static void SetState(IProcessingUnit unit, uint flags) {
 		VideoEngine.Prepare(unit);
 		VideoEngine.context.source = unit;
 		VideoEngine.Apply(flags);
-		return;
 	}
 	public static void SetStateDefault(IProcessingUnit unit) {
 		VideoEngine.SetState(unit, 0);
-		return;
 	}
 	public static void Lock() {
 		Monitor.Enter(VideoEngine.syncRoot);
-		return;
 	}
 	public static void Unlock() {
 		Monitor.Exit(VideoEngine.syncRoot);
-		return;
 	}
 	public static void AppendRows(List<ColorVector> rows, Matrix4 matrix) {
 		matrix.Transpose();
@@ -118,6 +100,5 @@ public partial class VideoEngine {
 		rows.Add(matrix.GetRow(1));
 		rows.Add(matrix.GetRow(2));
 		rows.Add(matrix.GetRow(3));
-		return;
 	}
 }

@@ -33,18 +33,15 @@ public class YuvConverter {
 		this.SecondaryMatrices.Add(new ColorVector((float)((Convert.ToDouble(0.5000000) * Convert.ToDouble(lumaScale))), (float)((Convert.ToDouble(0.9254000186920166) * Convert.ToDouble(chromaScale))), Convert.ToSingle(0), Convert.ToSingle(0)));
 		this.SecondaryMatrices.Add(new ColorVector(Convert.ToSingle(lumaOffset), Convert.ToSingle(0.5000000), Convert.ToSingle(0.5000000), Convert.ToSingle(0)));
 		this.Surface = VideoEngine.CreateSurface(3, 1920, 1080, true);
-		return;
 	}
 	public YuvConverter() {
 		this.Initialize();
-		return;
 	}
 	public static YuvConverter GetInstance() {
 		if (YuvConverter.instance == null)
 		{
 			YuvConverter.instance = new YuvConverter();
 		}
-		YuvConverter result = YuvConverter.instance;
-		return result;
+		return YuvConverter.instance;
 	}
 }

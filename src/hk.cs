@@ -151,17 +151,17 @@ public class PlanarFrame : DisposableBase
     {
         if (this.LumaPlane != null)
         {
-            ((IDisposable)this.LumaPlane).Dispose();
+            this.LumaPlane.Dispose();
             this.LumaPlane = null;
         }
         if (this.ChromaUPlane != null)
         {
-            ((IDisposable)this.ChromaUPlane).Dispose();
+            this.ChromaUPlane.Dispose();
             this.ChromaUPlane = null;
         }
         if (this.ChromaVPlane != null)
         {
-            ((IDisposable)this.ChromaVPlane).Dispose();
+            this.ChromaVPlane.Dispose();
             this.ChromaVPlane = null;
         }
     }
@@ -265,12 +265,12 @@ public class BiPlanarFrame : DisposableBase
     {
         if (this.LumaPlane != null)
         {
-            ((IDisposable)this.LumaPlane).Dispose();
+            this.LumaPlane.Dispose();
             this.LumaPlane = null;
         }
         if (this.ChromaPlane != null)
         {
-            ((IDisposable)this.ChromaPlane).Dispose();
+            this.ChromaPlane.Dispose();
             this.ChromaPlane = null;
         }
     }

@@ -539,7 +539,7 @@ public partial class CopyableResource : ResourceBase, IPlaybackControl
         Assertions.Assert(this.ActiveCount >= 0);
         if (this.ActiveCount == 0)
         {
-            ((IDisposable)this).Dispose();
+            this.Dispose();
         }
     }
 

@@ -524,8 +524,7 @@ namespace WifiCam
         [System.Runtime.CompilerServices.SpecialName]
         protected virtual void raise_PropertyChanged(Object value0, PropertyChangedEventArgs value1)
         {
-            PropertyChangedEventHandler handler = null;
-            handler = this.PropertyChanged;
+            PropertyChangedEventHandler handler = this.PropertyChanged;
             if (handler != null)
             {
                 handler(value0, value1);

@@ -66,7 +66,7 @@ public partial class FrameNode : IValueProvider, IDisposable {
 		}
 	}
 	public double GetNormalizedValue(int row, int column) {
-		return this.GetRawValue(row, column) / 2147483647.0;
+		return this.GetRawValue(row, column) / (double)int.MaxValue;
 	}
 	public unsafe FrameNode Transform(double position, double* first, double* second) {
 		return this.Transform(position, first, second, true);

@@ -405,7 +405,7 @@ internal partial class Module1
 		*(int*)((nint)session + 20) = (*(int*)((nint)session + 20) + pushCount) % *(int*)((nint)session + 12);
 		*(int*)((nint)session + 24) = *(int*)((nint)session + 24) + pushCount;
 		*(int*)((nint)session + 28) = *(int*)((nint)session + 28) + pushCount;
-		*(long*)((nint)session + 40) = timestamp + pushCount * 10000000L / *(long*)((nint)session + 32);
+		*(long*)((nint)session + 40) = timestamp + pushCount * TimeSpan.TicksPerSecond / *(long*)((nint)session + 32);
 	}
 
 	/// <summary>
@@ -468,7 +468,7 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe long GetFrontTimestamp(NativeSession* session)
 	{
-		return *(long*)((nint)session + 40) - *(int*)((nint)session + 24) * 10000000L / *(long*)((nint)session + 32);
+		return *(long*)((nint)session + 40) - *(int*)((nint)session + 24) * TimeSpan.TicksPerSecond / *(long*)((nint)session + 32);
 	}
 
 	internal static unsafe long GetTimestamp(NativeSession* session)
@@ -537,7 +537,7 @@ internal partial class Module1
 		*(int*)((nint)session + 20) = (*(int*)((nint)session + 20) + pushCount) % *(int*)((nint)session + 12);
 		*(int*)((nint)session + 24) = *(int*)((nint)session + 24) + pushCount;
 		*(int*)((nint)session + 28) = *(int*)((nint)session + 28) + pushCount;
-		*(long*)((nint)session + 40) = timestamp + pushCount * 10000000L / *(long*)((nint)session + 32);
+		*(long*)((nint)session + 40) = timestamp + pushCount * TimeSpan.TicksPerSecond / *(long*)((nint)session + 32);
 	}
 
 	/// <summary>
@@ -599,7 +599,7 @@ internal partial class Module1
 		*(int*)((nint)session + 20) = (*(int*)((nint)session + 20) + pushCount) % *(int*)((nint)session + 12);
 		*(int*)((nint)session + 24) = *(int*)((nint)session + 24) + pushCount;
 		*(int*)((nint)session + 28) = *(int*)((nint)session + 28) + pushCount;
-		*(long*)((nint)session + 40) = timestamp + pushCount * 10000000L / *(long*)((nint)session + 32);
+		*(long*)((nint)session + 40) = timestamp + pushCount * TimeSpan.TicksPerSecond / *(long*)((nint)session + 32);
 	}
 
 	/// <summary>
@@ -660,7 +660,7 @@ internal partial class Module1
 		*(int*)((nint)session + 20) = (*(int*)((nint)session + 20) + pushCount) % *(int*)((nint)session + 12);
 		*(int*)((nint)session + 24) = *(int*)((nint)session + 24) + pushCount;
 		*(int*)((nint)session + 28) = *(int*)((nint)session + 28) + pushCount;
-		*(long*)((nint)session + 40) = timestamp + pushCount * 10000000L / *(long*)((nint)session + 32);
+		*(long*)((nint)session + 40) = timestamp + pushCount * TimeSpan.TicksPerSecond / *(long*)((nint)session + 32);
 	}
 
 	/// <summary>

@@ -38,14 +38,11 @@ public class TimeConverter {
 	}
 	public static long UnixSeconds {
 		get {
-			long result = 0;
-			DateTime now = DateTime.Now;
-			now = now.ToUniversalTime();
-			result = (now.Ticks - 621355968000000000L) / 10000000L;
-			return result;
+			DateTime now = DateTime.Now.ToUniversalTime();
+			return (now.Ticks - 621355968000000000L) / TimeSpan.TicksPerSecond;
 		}
 	}
 	public static long UnixSecondsToTicks(long seconds) {
-		return seconds * 10000000L + 621355968000000000L;
+		return seconds * TimeSpan.TicksPerSecond + 621355968000000000L;
 	}
 }

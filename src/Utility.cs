@@ -98,13 +98,13 @@ public partial class AudioStreamBase : IDisposable
 
 	protected long AlignToFrames(long nanoseconds)
 	{
-		long bytes = nanoseconds * (format.BitsPerSample / 8) * format.Channels * format.SamplesPerSecond / 1000000000L;
+		long bytes = nanoseconds * (format.BitsPerSample / 8) * format.Channels * format.SamplesPerSecond / TimeConverter.NanosPerSecond;
 		return bytes / FrameSize() * FrameSize();
 	}
 
 	protected long BytesToNanoseconds(long byteCount)
 	{
-		return byteCount * 1000000000L / (format.BitsPerSample / 8 * format.Channels * format.SamplesPerSecond);
+		return byteCount * TimeConverter.NanosPerSecond / (format.BitsPerSample / 8 * format.Channels * format.SamplesPerSecond);
 	}
 
 	protected uint FrameSize()

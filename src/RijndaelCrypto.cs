@@ -35,9 +35,6 @@ public class RijndaelCrypto
         {
             return null;
         }
-        text = null;
-        memoryStream = null;
-        cryptoStream = null;
         try
         {
             array = Encoding.UTF8.GetBytes(plainText);
@@ -88,8 +85,6 @@ public class RijndaelCrypto
         string @string;
         try
         {
-            memoryStream = null;
-            cryptoStream = null;
             RijndaelManaged rijndaelManaged = new RijndaelManaged();
             array = Convert.FromBase64String(cipherText);
             memoryStream = new MemoryStream();

@@ -5,7 +5,6 @@
  */
 using System;
 using System.Numerics;
-using System.Runtime.InteropServices;
 
 internal partial class Module1
 {
